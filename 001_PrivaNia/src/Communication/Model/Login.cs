@@ -1,0 +1,11 @@
+using System;
+
+namespace PrivaNia.Communication.Model
+{
+    [Serializable]
+    public class Login
+    {
+        public string token;
+        public string name;
+    }
+}

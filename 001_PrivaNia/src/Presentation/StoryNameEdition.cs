@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace PrivaNia.Presentation
+{
+	public class StoryNameEdition
+	{
+		public string storyName;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Fentetor.MouseCursor
+{
+    /// <summary>
+    /// ScriptableObject asset, so several changers can share one instance.
+    /// </summary>
+    public class MouseCursorData : ScriptableObject
+    {
+    }
+}
