@@ -44,7 +44,7 @@ public static class CustomRectTransformUtility
         return screenSpaceRect;
     }
 
-    public static Rect GetScreenSpaceOverlayRect(RectTransform rectTransform)
+    public static Rect GetScreenSpaceOverlayRect(this RectTransform rectTransform)
     {
         var corners = new Vector3[4];
         rectTransform.GetWorldCorners(corners);

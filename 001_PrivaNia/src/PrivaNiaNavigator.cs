@@ -733,7 +733,7 @@ namespace PrivaNia
             switch (message)
             {
                 case ElementCatalogEndMessage.Returned:
-                case ElementCatalogEndMessage.AddedElement:
+                case ElementCatalogEndMessage.SelectedElement:
                     LoadPreviousView();
                     break;
                 
@@ -747,7 +747,7 @@ namespace PrivaNia
             switch (message)
             {
                 case MusicCatalogEndMessage.Returned:
-                case MusicCatalogEndMessage.SelectedTrack:
+                case MusicCatalogEndMessage.SelectedMusic:
                     LoadPreviousView();
                     break;
                 

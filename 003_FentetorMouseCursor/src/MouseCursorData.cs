@@ -7,5 +7,8 @@ namespace Fentetor.MouseCursor
     /// </summary>
     public class MouseCursorData : ScriptableObject
     {
+        public Texture2D texture;
+        public Vector2 hotSpot;
+        public CursorMode mode;
     }
 }

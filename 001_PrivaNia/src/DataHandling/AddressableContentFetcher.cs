@@ -1,5 +1,5 @@
 using System;
-using ImmersiveStage;
+using UnityEngine.AddressableAssets;
 using UnityEngine;
 
 namespace PrivaNia.DataHandling
@@ -37,7 +37,7 @@ namespace PrivaNia.DataHandling
                                 // The index in the retrieved list picks the matching addressable
                                 // reference.
                                 int itemIndex = items.IndexOf(itemData);
-                                AddressableItemReference itemReference = contentRetriever.GetItemReference(itemIndex);
+                                AssetReference itemReference = contentRetriever.GetItemReference(itemIndex);
                                 addressableContent = new AddressableContent<CT, IT>
                                 {
                                     itemReference = itemReference,

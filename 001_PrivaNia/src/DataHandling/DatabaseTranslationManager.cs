@@ -163,7 +163,7 @@ namespace PrivaNia.DataHandling
             bodyFetchers = new Dictionary<BodyType, AddressableContentFetcher<CharacterBodyItemData, CharacterBodyContentData>>();
 
             // Set up one fetcher per humanoid body type
-            for (int i = 0; i < (int)BodyType.Count; i++)
+            for (int i = 0; i < (int)BodyType.COUNT; i++)
             {
                 BodyType bodyType = (BodyType)i;
 
@@ -1058,7 +1058,7 @@ namespace PrivaNia.DataHandling
         {
             // The Abstract body type is skipped because Start creates no fetchers for it. Indexing
             // the dictionaries with that key would throw.
-            for (int i = 0; i < (int)BodyType.Count; i++)
+            for (int i = 0; i < (int)BodyType.COUNT; i++)
             {
                 if (i != (int)BodyType.Abstract)
                 {

@@ -151,7 +151,7 @@ namespace PrivaNia.ImmersiveStage
 
 			// Only characters get limb controls; other objects clear any limb controls left from a
 			// previous selection.
-			if (spriteTransformer.GetObjectType() == SpriteTransformer.ObjectType.Character)
+			if (spriteTransformer.GetObjectType() == StageObjectType.Character)
 			{
 				limbsControls.SetLimbsToControl(spriteTransformer);
 				limbsControls.DeactivateOthers();

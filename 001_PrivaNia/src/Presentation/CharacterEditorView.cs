@@ -354,7 +354,7 @@ namespace PrivaNia.Presentation
         {
             // The selection is changed without raising the change event, so loading objects does
             // not trigger another category request.
-            objectCategoriesButtonsGroup.ChangeSelection(categoryIndex, executeOnChange: false);
+            objectCategoriesButtonsGroup.ChangeSelection(categoryIndex, throwEvent: false);
             objectsMenu.LoadItems(objectCharacters, selectedIndex);
         }
 

@@ -181,7 +181,7 @@ namespace PrivaNia.Presentation
 
             if (incompleteIndex == -1)
             {
-                CharacterSheetsEndMessage endMessage = storyCharacters.isEditingSingleSheet ? CharacterSheetsEndMessage.SingleSelected : CharacterSheetsEndMessage.Continued;
+                CharacterSheetsEndMessage endMessage = storyCharacters.isEditingSingleSheet ? CharacterSheetsEndMessage.ContinuedFromSingleSheet : CharacterSheetsEndMessage.Continued;
 
                 // The output is built from the edited clones before saving, keeping the original
                 // ids and stage mappings.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PrivaNia.Common;
 using PrivaNia.DataHandling;
-using PrivaNia.Protagonists;
 using UnityEngine;
 
 namespace PrivaNia.Presentation

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 
-using PrivaNia.Data;
 using PrivaNia.DataHandling;
-using PrivaNia.DataHandling.Interfaces;
 using PrivaNia.Communication.Responses;
 
 namespace PrivaNia.Presentation

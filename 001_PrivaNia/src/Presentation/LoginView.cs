@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using PrivaNia.Common;
-using PrivaNia.Data;
 using PrivaNia.Audio;
 using PrivaNia.UI;
 

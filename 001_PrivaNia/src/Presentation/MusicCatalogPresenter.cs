@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using PrivaNia.Data;
 using PrivaNia.Common;
 
 using Object = UnityEngine.Object;

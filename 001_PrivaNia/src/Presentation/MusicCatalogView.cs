@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using AudioClip = UnityEngine.AudioClip;
 
 using Random = UnityEngine.Random;
-using PrivaNia.Data;
 using PrivaNia.Audio;
 using PrivaNia.UI;
 

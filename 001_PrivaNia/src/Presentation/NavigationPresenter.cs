@@ -223,7 +223,7 @@ namespace PrivaNia.Presentation
                 {
                     SingletonMonoBehaviour<DatabaseTranslationManager>.Instance.CreateBaseStoryData(
                         stories[i],
-                        onStoryDataReady: storyData =>
+                        onCreated: storyData =>
                         {
                             if (storyData.thumbnailSprite == null)
                             {
@@ -241,7 +241,7 @@ namespace PrivaNia.Presentation
                                 onLoaded?.Invoke();
                             }
                         },
-                        onStoryDataFailed: () => onError?.Invoke()
+                        onError: () => onError?.Invoke()
                     );
                 }
             }
@@ -464,7 +464,7 @@ namespace PrivaNia.Presentation
 
             // Load story characters
             SingletonMonoBehaviour<DatabaseTranslationManager>.Instance.LoadCharactersForStory(storyData,
-            onLoadAllSucceeded: () =>
+            onLoaded: () =>
             {
 
                 // Counts all 3 stage slots, loaded or empty. The story view opens only when the
@@ -478,7 +478,7 @@ namespace PrivaNia.Presentation
                         storyLoader.GetPhase(storyData.stageIds[i], phase =>
                         {
                             SingletonMonoBehaviour<DatabaseTranslationManager>.Instance.LoadStoryStageData(storyData, phase,
-                            onLoadAllSucceeded: () =>
+                            onLoaded: () =>
                             {
                                 // Increments only after the phase data has loaded, so the view is
                                 // never shown with a stage still missing.
@@ -487,7 +487,7 @@ namespace PrivaNia.Presentation
                                     view.HideLoading();
                                     ShowStoryViewScreen(storyData);
                                 }
-                            }, onLoadAllFailed: () =>
+                            }, onError: () =>
                             {
                                 view.HideLoading();
                                 view.ShowGetStagesError();
@@ -509,7 +509,7 @@ namespace PrivaNia.Presentation
                         }
                     }
                 }
-            }, onLoadAllFailed: () =>
+            }, onError: () =>
             {
                 view.HideLoading();
                 view.ShowGetStoryCharactersError();

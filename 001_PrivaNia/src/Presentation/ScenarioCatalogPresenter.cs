@@ -86,7 +86,7 @@ namespace PrivaNia.Presentation
             view.ShowLoading();
 
             scenariosRetriever.GetItems(
-                onSuccess: (scenarioItems) =>
+                onRetrieved: (scenarioItems) =>
                 {
                     view.HideLoading();
                     availableScenarios = scenarioItems;
@@ -142,7 +142,7 @@ namespace PrivaNia.Presentation
             view.ShowLoading();
 
             scenariosRetriever.GetContent(scenarioItem.contentReference, 
-                onSuccess: (scenarioContentData) =>
+                onRetrieved: (scenarioContentData) =>
                 {
                     view.HideLoading();
 
@@ -179,10 +179,10 @@ namespace PrivaNia.Presentation
                 // Two chained loads: the music item first, then its content; a failure at either
                 // step hides the loader and reports the error once.
                 musicRetriever.GetItem(addedScenario.defaultMusicReference,
-                onSuccess: (musicItem) =>
+                onRetrieved: (musicItem) =>
                 {
                     musicRetriever.GetContent(musicItem.contentReference,
-                    onSuccess: (musicContent) =>
+                    onRetrieved: (musicContent) =>
                     {
                         view.HideLoading();
 

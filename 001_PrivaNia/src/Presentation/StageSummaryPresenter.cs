@@ -99,7 +99,7 @@ namespace PrivaNia.Presentation
             int nextStageIndex = Math.Min(newLastCompletedStageIndex + 1, numberOfStages);
 
             StageSummaryEndMessage endMessage = newLastCompletedStageIndex != numberOfStages ?
-                StageSummaryEndMessage.ContinuedToNextStory :
+                StageSummaryEndMessage.ContinuedToNextStage :
                 StageSummaryEndMessage.ContinuedToFinish;
 
             bool completed = endMessage == StageSummaryEndMessage.ContinuedToFinish;

@@ -1,4 +1,5 @@
 using System;
+using PrivaNia.Communication;
 using PrivaNia.Communication.Model;
 using PrivaNia.Common;
 using PrivaNia.DataHandling;

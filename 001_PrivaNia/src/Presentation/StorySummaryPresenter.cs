@@ -75,14 +75,14 @@ namespace PrivaNia.Presentation
         }
 
         /// <summary>
-        /// Requires storyEdition to be non-null. A lastCompletedStageIndex of 0 is reported as a
-        /// new story, and any other value as an edit.
+        /// Requires storyEdition to be non-null. A lastCompletedStageIndex of 0 continues to the
+        /// second stage, and any other value to the third.
         /// </summary>
         private void OnContinue()
         {
             var endMessage = storyEdition.lastCompletedStageIndex == 0
-                ? StorySummaryEndMessage.FinishedNewStory
-                : StorySummaryEndMessage.FinishedEditStory;
+                ? StorySummaryEndMessage.ContinuedToSecondStage
+                : StorySummaryEndMessage.ContinuedToThirdStage;
 
             StoryEditionOutput = storyEdition;
             

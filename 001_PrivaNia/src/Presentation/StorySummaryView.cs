@@ -173,7 +173,7 @@ namespace PrivaNia.Presentation
                     var characterName = addedCharacters[i].sheetData.name;
                     var bodyType = addedCharacters[i].bodyType;
                     var characterSprite = addedCharacters[i].thumbnailSprite;
-                    characterSlots[i].SetCharacterPreview(characterName, bodyType, characterSprite);
+                    characterSlots[i].SetCharacterPreview(characterName, bodyType, characterSprite, null);
                 }
                 else
                     characterSlots[i].SetPreviewEmpty();

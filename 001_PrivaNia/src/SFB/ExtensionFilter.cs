@@ -1,5 +1,4 @@
 using System.Security;
-using System.Windows.Forms;
 using System.Diagnostics.CodeAnalysis;
 
 namespace SFB

@@ -15,7 +15,7 @@ namespace PrivaNia.Tests
 
         public void AddHelp()
         {
-            NotificationManager.instance.AddHelpNotification(titleInput.text, descriptionInput.text);
+            NotificationManager.instance.AddHelpNotification(titleInput.text, descriptionInput.text, null);
         }
 
         public void AddLocalAchievement()

@@ -354,7 +354,7 @@ namespace PrivaNia.UI
 					if (items != null && items.Count > 0)
 					{
 						CharacterItemData item;
-						if (category == (int)HumanoidEditorCategory.Expressions)
+						if (category == (int)HumanoidEditorCategory.Expression)
 						{
 							CharacterExpression characterExpression = expressionsProbabilities.GetRandomBasedOnProbabilities();
 							// Expression items are indexed by the expression enum, so the list

@@ -1,0 +1,10 @@
+namespace PrivaNia
+{
+    public enum BodyPart
+    {
+        Head,
+        Face,
+        Torso,
+        Expression
+    }
+}

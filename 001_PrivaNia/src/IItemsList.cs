@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine.AddressableAssets;
+
+namespace PrivaNia
+{
+    public interface IItemsList
+    {
+        List<AssetReference> Items { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PrivaNia
+{
+    public interface IUrlOpener
+    {
+        void OpenUrl(string url);
+    }
+}

@@ -1,0 +1,17 @@
+namespace PrivaNia.Presentation
+{
+	public enum ElementCatalogScreen
+	{
+		NONE = -1,
+
+		ElementCatalog,
+
+		COUNT
+	}
+
+	public enum ElementCatalogEndMessage
+	{
+		Returned,
+		SelectedElement
+	}
+}

@@ -1,0 +1,11 @@
+namespace PrivaNia
+{
+    public enum StoryProgressState
+    {
+        NotStarted,
+        EditingFirstStage,
+        EditingSecondStage,
+        EditingThirdStage,
+        Finished
+    }
+}

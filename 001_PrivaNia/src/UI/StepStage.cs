@@ -1,0 +1,9 @@
+namespace PrivaNia.UI
+{
+    public enum StepStage
+    {
+        NONE,
+        INPROGRESS,
+        COMPLETED
+    }
+}
