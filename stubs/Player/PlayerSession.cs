@@ -82,7 +82,13 @@ namespace PrivaNia.Player
 
         public void RunFrames(int count)
         {
-            for (int i = 0; i < count && !HasQuit; i++) Engine.Step();
+            for (int i = 0; i < count && !HasQuit; i++)
+            {
+                // Frames are simulated faster than a network answers: a frame waits for the
+                // requests in flight, so an answer arrives after as many frames as it would in Unity.
+                if (UnityEngine.Networking.BackgroundWork.Pending > 0) UnityEngine.Networking.BackgroundWork.WaitForBackground(10000);
+                Engine.Step();
+            }
         }
 
         public void Wait(float seconds) => RunFrames(Mathf.CeilToInt(seconds / Engine.FrameTime));

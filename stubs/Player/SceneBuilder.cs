@@ -173,6 +173,15 @@ namespace PrivaNia.Player
                     object value = AutoFill(f.FieldType, f.Name, owner, depth);
                     if (value != null) f.SetValue(target, value);
                 }
+                else if (current is IList items && !(current is UnityEventBase) && depth < MaxDepth)
+                {
+                    // Arrays made with a length in code ("new Image[3]") get their empty slots filled.
+                    Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments().FirstOrDefault();
+                    for (int i = 0; element != null && i < items.Count; i++)
+                    {
+                        if (items[i] == null || items[i] is Object io && !io) items[i] = AutoFill(element, $"{f.Name}[{i}]", owner, depth + 1);
+                    }
+                }
                 else if (!(current is Object) && IsPlainSerializable(f.FieldType) && depth < MaxDepth)
                 {
                     FillFields(current, f.FieldType, owner, depth + 1);
@@ -224,8 +233,34 @@ namespace PrivaNia.Player
             return false;
         }
 
+        /// <summary>The object at a path under root ("a/b"), made empty where it is missing.</summary>
+        private Transform Descendant(Transform root, string path)
+        {
+            Transform current = root;
+            foreach (string part in path.Split('/'))
+            {
+                current = current.Find(part) ?? Child(current.gameObject, part);
+            }
+            return current;
+        }
+
+        private static Transform FindBelow(Transform root, string name)
+        {
+            var queue = new Queue<Transform>(root.Cast<Transform>());
+            while (queue.Count > 0)
+            {
+                Transform t = queue.Dequeue();
+                if (t.name == name) return t;
+                foreach (Transform c in t) queue.Enqueue(c);
+            }
+            return null;
+        }
+
+        /// <summary>The child named after a field: one placed earlier (under a "parent") or a new one.</summary>
         private Transform Child(GameObject owner, string name)
         {
+            Transform existing = FindBelow(owner.transform, name);
+            if (existing != null) return existing;
             var go = new GameObject(name);
             go.AddComponent<RectTransform>();
             go.transform.SetParent(owner.transform, false);
@@ -283,7 +318,15 @@ namespace PrivaNia.Player
                         GameObject prefab = BuildPrefab(spec);
                         return type == typeof(GameObject) ? prefab : (object)prefab.GetComponent(Concrete(type));
                     }
-                    GameObject child = BuildObject(spec, owner.transform);
+                    // A child: named after the field and carrying its type unless the spec says
+                    // otherwise, under the owner or under the descendant that "parent" names.
+                    spec = (JObject)spec.DeepClone();
+                    spec["name"] ??= fieldName;
+                    if (spec["components"] == null && typeof(Component).IsAssignableFrom(type)) spec["components"] = new JArray(Concrete(type).FullName);
+                    Transform under = spec["parent"] == null ? owner.transform : Descendant(owner.transform, (string)spec["parent"]);
+                    GameObject child = under.Find((string)spec["name"])?.gameObject;
+                    if (child == null) child = BuildObject(spec, under);
+                    else foreach (JToken c in (JArray)spec["components"] ?? new JArray()) if (child.GetComponent(FindType((string)c)) == null) child.AddComponent(FindType((string)c));
                     return type == typeof(GameObject) ? child : (object)child.GetComponent(Concrete(type));
                 }
                 string name = (string)value;

@@ -92,7 +92,17 @@ namespace UnityEngine
         /// <summary>Runs the routine up to its next yield when what it waits on is over.</summary>
         internal void Advance(Engine.Phase phase)
         {
-            if (Done || phase != Engine.Phase.Start && !Ready(phase)) return;
+            if (Done) return;
+            try
+            {
+                if (phase != Engine.Phase.Start && !Ready(phase)) return;
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                Stop();
+                return;
+            }
             while (stack.Count > 0)
             {
                 if (Done || Owner.destroyed) return;
@@ -108,6 +118,8 @@ namespace UnityEngine
                     Stop();
                     return;
                 }
+                // The routine may have stopped itself (or its object) while it ran.
+                if (Done || Owner.destroyed) return;
                 if (!more)
                 {
                     stack.Pop();

@@ -11,9 +11,30 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         private bool done;
+        private bool allowActivation = true;
+        /// <summary>What a scene load does when it activates.</summary>
+        internal Action activate;
         public bool isDone => done;
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
+
+        /// <summary>A load held at 0.9 activates as soon as this is set, so its objects are there at once.</summary>
+        public bool allowSceneActivation
+        {
+            get => allowActivation;
+            set
+            {
+                allowActivation = value;
+                if (value && !done && progress >= 0.9f && activate != null) Activate();
+            }
+        }
+
+        internal void Activate()
+        {
+            Action run = activate;
+            activate = null;
+            run?.Invoke();
+            Complete();
+        }
         public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
@@ -123,7 +144,12 @@ namespace UnityEngine.SceneManagement
             Action build = Source(sceneName);
             if (build == null) return null;
             var op = new AsyncOperation();
-            pending.Add((op, () => Load(sceneName, mode, build)));
+            op.activate = () =>
+            {
+                pending.RemoveAll(p => p.op == op);
+                Load(sceneName, mode, build);
+            };
+            pending.Add((op, null));
             return op;
         }
 
@@ -159,8 +185,15 @@ namespace UnityEngine.SceneManagement
                 }
                 if (!entry.op.allowSceneActivation) continue;
                 pending.Remove(entry);
-                entry.finish();
-                entry.op.Complete();
+                if (entry.finish != null)
+                {
+                    entry.finish();
+                    entry.op.Complete();
+                }
+                else
+                {
+                    entry.op.Activate();
+                }
             }
         }
     }
