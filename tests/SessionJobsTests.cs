@@ -97,7 +97,7 @@ namespace PrivaNia.Tests
             Assert.Contains("videoTimeSlider: slider 2.9", Shown);
 
             Do("click actionButton");
-            Assert.True(IsShown("StoryStarter/StoryStarterView/startNewStoryButton"));
+            Assert.True(IsShown("StoryStarter/StoryStarterView/screens[0]/startNewStoryButton"));
         }
 
         [Fact]
