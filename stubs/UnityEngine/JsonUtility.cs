@@ -33,11 +33,39 @@ namespace UnityEngine
             object target = typeof(Object).IsAssignableFrom(type) ? throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'")
                 : Activator.CreateInstance(type, true);
             JsonConvert.PopulateObject(json, target, Settings);
+            FillNulls(target, 0);
             return target;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) =>
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
             JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
+            FillNulls(objectToOverwrite, 0);
+        }
+
+        /// <summary>As Unity reads them, nested [Serializable] objects and lists are never null.</summary>
+        private static void FillNulls(object target, int depth)
+        {
+            if (target == null || depth > 10) return;
+            foreach (FieldInfo f in Engine.SerializedFields(target.GetType()).Where(f => IsSerializable(f.FieldType)))
+            {
+                object value = f.GetValue(target);
+                Type t = f.FieldType;
+                if (value == null && !t.IsValueType && t != typeof(string))
+                {
+                    value = t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t, true);
+                    f.SetValue(target, value);
+                }
+                if (value is System.Collections.IList list)
+                {
+                    foreach (object item in list) if (item != null && !item.GetType().IsPrimitive && !(item is string)) FillNulls(item, depth + 1);
+                }
+                else if (!t.IsPrimitive && !t.IsEnum && t != typeof(string) && !t.IsValueType)
+                {
+                    FillNulls(value, depth + 1);
+                }
+            }
+        }
 
         /// <summary>Whether Unity's serializer writes a field of this type.</summary>
         internal static bool IsSerializable(Type t)
