@@ -33,7 +33,7 @@ namespace UnityEngine
         public bool activeSelf => active;
         public bool activeInHierarchy => !destroyed && !isAsset && active &&
             (transformComponent.parent == null || transformComponent.parent.gameObject.activeInHierarchy);
-        public Scene scene => new Scene(sceneHandle);
+        public Scene scene => new Scene(transform.root.gameObject.sceneHandle);
 
         public void SetActive(bool value)
         {
