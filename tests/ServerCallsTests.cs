@@ -203,12 +203,16 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
-        public void SaveAnObjective()
+        public void SaveAnObjectiveAndAnAchievement()
         {
             SignUp("Eli");
             Story story = NewStory("Cuento");
             Await((ok, error) => saver.SaveStoryObjective(story.id, 3, ok, error));
             Assert.Equal(3, Await<System.Collections.Generic.List<Story>>((ok, error) => loader.GetStories(ok, error)).Single().story_objectives.Single().objective_id);
+
+            var manager = Singleton<ServerCommunicationManager>.Instance;
+            Assert.Equal(5, Await<PostStudentAchievementResponse>((ok, error) => manager.PostStudentAchievement(5, ok, e => error())).archievement.id);
+            Assert.Equal(5, Await<GetStudentAchievementsResponse>((ok, error) => manager.GetStudentAchievements(ok, e => error())).achievements.Single().id);
         }
 
         [Fact]
