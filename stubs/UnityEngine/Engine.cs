@@ -392,7 +392,10 @@ namespace UnityEngine
         /// <summary>The fields Unity serializes: public or [SerializeField], not static, const or [NonSerialized].</summary>
         public static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
-            for (Type t = type; t != null && !CoreTypes.Contains(t); t = t.BaseType)
+            // Base classes first, as Unity writes them.
+            var chain = new List<Type>();
+            for (Type t = type; t != null && !CoreTypes.Contains(t); t = t.BaseType) chain.Insert(0, t);
+            foreach (Type t in chain)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
