@@ -246,11 +246,21 @@ namespace PrivaNia.Player
             return string.Join("/", names);
         }
 
-        /// <summary>The active object whose path ends with the given one; it must be the only one.</summary>
+        /// <summary>The active object whose path ends with the given one; it must be the only one, or "PATH#N" picks the N-th.</summary>
         public GameObject Find(string path)
         {
             path = path.Trim().Trim('/');
+            int hash = path.LastIndexOf('#'), nth = 0;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
             var found = ActiveObjects().Where(o => { string p = PathOf(o); return p == path || p.EndsWith("/" + path); }).ToList();
+            if (nth > 0 && nth <= found.Count)
+            {
+                // Counted in the order the screen is printed.
+                var order = new List<GameObject>();
+                void Walk(Transform t) { order.Add(t.gameObject); foreach (Transform c in t) Walk(c); }
+                foreach (GameObject root in ActiveObjects().Where(o => o.transform.parent == null).GroupBy(o => o.scene.name).SelectMany(g => g)) Walk(root.transform);
+                return found.OrderBy(order.IndexOf).ElementAt(nth - 1);
+            }
             if (found.Count == 1) return found[0];
             if (found.Count == 0) throw new ArgumentException("nothing active at " + path);
             throw new ArgumentException("ambiguous: " + path + " is " + string.Join(", ", found.Select(PathOf)));

@@ -99,10 +99,13 @@ namespace PrivaNia.Player
             var go = new GameObject((string)spec["name"] ?? "GameObject");
             go.AddComponent<RectTransform>();
             if (parent != null) go.transform.SetParent(parent, false);
+            var listed = new List<Type>();
             foreach (JToken c in spec["components"] as JArray ?? new JArray())
             {
                 Type type = FindType((string)c);
-                if (go.GetComponent(type) == null || type == typeof(Transform)) go.AddComponent(type);
+                listed.Add(type);
+                // A type listed n times gets n components (e.g. the three Pools of NotificationManager).
+                if (go.GetComponents<Component>().Count(type.IsInstanceOfType) < listed.Count(t => t == type) || type == typeof(Transform)) go.AddComponent(type);
             }
             built.Add(go);
             specsByObject[go] = spec;
@@ -309,6 +312,8 @@ namespace PrivaNia.Player
                 }
                 return dict;
             }
+            // An interface-typed value named by a string is the asset of that name (its file gives "$type").
+            if (type.IsInterface && value.Type == JTokenType.String) return Asset((string)value, type);
             if (typeof(Object).IsAssignableFrom(type))
             {
                 if (value is JObject spec)
