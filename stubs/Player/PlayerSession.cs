@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using SFB;
 using TMPro;
@@ -32,6 +33,12 @@ namespace PrivaNia.Player
             Directory.CreateDirectory(Application.persistentDataPath);
             SceneManager.Reset();
             Engine.QuitRequested = false;
+            // A new run: the singletons' "application is quitting" flag left by an earlier run in this process is cleared.
+            foreach (Type t in typeof(Presentation.View<,,>).Assembly.GetTypes().Where(t => t.BaseType is { IsGenericType: true } b &&
+                b.GetGenericTypeDefinition() == typeof(Common.SingletonMonoBehaviour<>)))
+            {
+                t.BaseType.GetField("isApplicationQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            }
             Builder = new SceneBuilder(assetsFolder);
             SceneManager.SceneSource = Builder.SceneSource;
             Resources.Loader = Builder.LoadResources;
@@ -165,6 +172,7 @@ namespace PrivaNia.Player
         public void Click(GameObject target)
         {
             var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(target) };
+            PointAt(target, data);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
         }
 
@@ -195,8 +203,13 @@ namespace PrivaNia.Player
             Input.mousePosition = pressPosition;
             Input.SetMouseButton(0, true);
             var data = new PointerEventData(EventSystem.current) { position = pressPosition, pressPosition = pressPosition };
+            PointAt(target, data);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
         }
+
+        /// <summary>The pointer moves onto what it clicks or presses (pointer exit and enter, as the event system sends them); over no UI object off the canvas.</summary>
+        private static void PointAt(GameObject target, PointerEventData data) =>
+            EventSystem.current?.MovePointerOver(target.GetComponentInParent<Canvas>() != null ? target : null, data);
 
         public void Drag(float x, float y)
         {

@@ -99,10 +99,13 @@ namespace PrivaNia.Player
             var go = new GameObject((string)spec["name"] ?? "GameObject");
             go.AddComponent<RectTransform>();
             if (parent != null) go.transform.SetParent(parent, false);
+            var listed = new List<Type>();
             foreach (JToken c in spec["components"] as JArray ?? new JArray())
             {
                 Type type = FindType((string)c);
-                if (go.GetComponent(type) == null || type == typeof(Transform)) go.AddComponent(type);
+                listed.Add(type);
+                // A type listed twice (e.g. two Pools) gets two components; one added as another's RequireComponent counts.
+                if (go.GetComponents<Component>().Count(x => type.IsInstanceOfType(x)) < listed.Count(t => t == type) || type == typeof(Transform)) go.AddComponent(type);
             }
             built.Add(go);
             specsByObject[go] = spec;

@@ -61,9 +61,11 @@ namespace UnityEngine
             }
             if (buildDepth == 0)
             {
-                foreach (GameObject go in objects.Where(o => !before.Contains(o)).ToList())
+                var made = new HashSet<GameObject>(objects.Where(o => !before.Contains(o)));
+                foreach (GameObject go in made.ToList())
                 {
-                    if (go.transform.parent == null) Activate(go);
+                    // The tops of what was made, a copy placed under an existing parent included (Instantiate(original, parent)).
+                    if (go.transform.parent == null || !made.Contains(go.transform.parent.gameObject)) Activate(go);
                 }
             }
         }
