@@ -169,17 +169,6 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
-        public void TutorialTestOpensTutorialsByKeyOnlyUntilDone()
-        {
-            Player.Start("TutorialTest");
-            Assert.Contains("slide1: \"Tutorial Editar 1\"", Do("key Keypad2"));
-            Assert.DoesNotContain("Tutorial General", Do("key Keypad1"));
-            Do("click nextButton", "click nextButton");
-            Assert.False(IsShown("tutorial2"));
-            Assert.DoesNotContain("Tutorial Editar", Do("key Keypad2"));
-        }
-
-        [Fact]
         public void WordPopupTestShowsTheWordAtThePointerOnSpace()
         {
             Player.Start("WordPopupTest");

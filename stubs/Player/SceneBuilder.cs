@@ -104,8 +104,8 @@ namespace PrivaNia.Player
             {
                 Type type = FindType((string)c);
                 listed.Add(type);
-                // A type listed n times gets n components (e.g. the three Pools of NotificationManager).
-                if (go.GetComponents<Component>().Count(type.IsInstanceOfType) < listed.Count(t => t == type) || type == typeof(Transform)) go.AddComponent(type);
+                // A type listed twice (e.g. two Pools) gets two components; one added as another's RequireComponent counts.
+                if (go.GetComponents<Component>().Count(x => type.IsInstanceOfType(x)) < listed.Count(t => t == type) || type == typeof(Transform)) go.AddComponent(type);
             }
             built.Add(go);
             specsByObject[go] = spec;
