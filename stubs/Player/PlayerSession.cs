@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using SFB;
 using TMPro;
@@ -32,6 +33,12 @@ namespace PrivaNia.Player
             Directory.CreateDirectory(Application.persistentDataPath);
             SceneManager.Reset();
             Engine.QuitRequested = false;
+            // A new run: the singletons' "application is quitting" flag left by an earlier run in this process is cleared.
+            foreach (Type t in typeof(Presentation.View<,,>).Assembly.GetTypes().Where(t => t.BaseType is { IsGenericType: true } b &&
+                b.GetGenericTypeDefinition() == typeof(Common.SingletonMonoBehaviour<>)))
+            {
+                t.BaseType.GetField("isApplicationQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            }
             Builder = new SceneBuilder(assetsFolder);
             SceneManager.SceneSource = Builder.SceneSource;
             Resources.Loader = Builder.LoadResources;
@@ -165,6 +172,7 @@ namespace PrivaNia.Player
         public void Click(GameObject target)
         {
             var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(target) };
+            PointAt(target, data);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
         }
 
@@ -195,8 +203,13 @@ namespace PrivaNia.Player
             Input.mousePosition = pressPosition;
             Input.SetMouseButton(0, true);
             var data = new PointerEventData(EventSystem.current) { position = pressPosition, pressPosition = pressPosition };
+            PointAt(target, data);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
         }
+
+        /// <summary>The pointer moves onto what it clicks or presses (pointer exit and enter, as the event system sends them); over no UI object off the canvas.</summary>
+        private static void PointAt(GameObject target, PointerEventData data) =>
+            EventSystem.current?.MovePointerOver(target.GetComponentInParent<Canvas>() != null ? target : null, data);
 
         public void Drag(float x, float y)
         {
@@ -246,11 +259,21 @@ namespace PrivaNia.Player
             return string.Join("/", names);
         }
 
-        /// <summary>The active object whose path ends with the given one; it must be the only one.</summary>
+        /// <summary>The active object whose path ends with the given one; it must be the only one, or "PATH#N" picks the N-th.</summary>
         public GameObject Find(string path)
         {
             path = path.Trim().Trim('/');
+            int hash = path.LastIndexOf('#'), nth = 0;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
             var found = ActiveObjects().Where(o => { string p = PathOf(o); return p == path || p.EndsWith("/" + path); }).ToList();
+            if (nth > 0 && nth <= found.Count)
+            {
+                // Counted in the order the screen is printed.
+                var order = new List<GameObject>();
+                void Walk(Transform t) { order.Add(t.gameObject); foreach (Transform c in t) Walk(c); }
+                foreach (GameObject root in ActiveObjects().Where(o => o.transform.parent == null).GroupBy(o => o.scene.name).SelectMany(g => g)) Walk(root.transform);
+                return found.OrderBy(order.IndexOf).ElementAt(nth - 1);
+            }
             if (found.Count == 1) return found[0];
             if (found.Count == 0) throw new ArgumentException("nothing active at " + path);
             throw new ArgumentException("ambiguous: " + path + " is " + string.Join(", ", found.Select(PathOf)));

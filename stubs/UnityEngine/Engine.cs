@@ -61,9 +61,11 @@ namespace UnityEngine
             }
             if (buildDepth == 0)
             {
-                foreach (GameObject go in objects.Where(o => !before.Contains(o)).ToList())
+                var made = new HashSet<GameObject>(objects.Where(o => !before.Contains(o)));
+                foreach (GameObject go in made.ToList())
                 {
-                    if (go.transform.parent == null) Activate(go);
+                    // The tops of what was made, a copy placed under an existing parent included (Instantiate(original, parent)).
+                    if (go.transform.parent == null || !made.Contains(go.transform.parent.gameObject)) Activate(go);
                 }
             }
         }
@@ -392,7 +394,10 @@ namespace UnityEngine
         /// <summary>The fields Unity serializes: public or [SerializeField], not static, const or [NonSerialized].</summary>
         public static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
-            for (Type t = type; t != null && !CoreTypes.Contains(t); t = t.BaseType)
+            // Base classes first, as Unity writes them.
+            var chain = new List<Type>();
+            for (Type t = type; t != null && !CoreTypes.Contains(t); t = t.BaseType) chain.Insert(0, t);
+            foreach (Type t in chain)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
