@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using PrivaNia.Communication.Model;
 using PrivaNia.Communication.Requests;
 using PrivaNia.DataHandling;
