@@ -344,14 +344,14 @@ namespace PrivaNia.DataHandling.Offline
                     // Save all the texts and images
                     for (int phaseIndex = 0; phaseIndex < phaseDirectories.Length; phaseIndex++)
                     {
-                        // Create the phase folders.
-                        string phasePath = Path.Combine(exportPath, storyPartsNames[phaseIndex]);
-                        Directory.CreateDirectory(phasePath);
-
                         // Get JSON
                         string phaseToFindPath = phaseDirectories[phaseIndex];
                         string phaseJson = reader.ReadJson(phaseToFindPath, PhaseFileName);
                         Phase phase = JsonUtility.FromJson<Phase>(phaseJson);
+
+                        // Create the phase folders.
+                        string phasePath = Path.Combine(exportPath, storyPartsNames[phase.order]);
+                        Directory.CreateDirectory(phasePath);
 
                         // Get the image file from the path.
                         byte[] phaseImage = File.ReadAllBytes(phase.images[0].file_url);
