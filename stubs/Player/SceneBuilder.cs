@@ -385,13 +385,23 @@ namespace PrivaNia.Player
             }
         }
 
+        /// <summary>"Type.Method", or "Type.Method(ARG)" with a constant int, float, bool or string argument.</summary>
         private void AddListener(UnityEventBase ev, string listener)
         {
+            object argument = null;
+            int open = listener.IndexOf('(');
+            if (open > 0 && listener.EndsWith(")"))
+            {
+                string text = listener.Substring(open + 1, listener.Length - open - 2);
+                argument = int.TryParse(text, out int i) ? i : float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f
+                    : bool.TryParse(text, out bool b) ? b : (object)text;
+                listener = listener.Substring(0, open);
+            }
             int dot = listener.LastIndexOf('.');
             Type type = FindType(listener.Substring(0, dot));
             Component target = built.Concat(Engine.Objects()).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null)
                 ?? throw new ArgumentException("Scenes.json: no " + type.Name + " for the listener " + listener);
-            ev.m_PersistentCalls.Add(new PersistentCall { target = target, methodName = listener.Substring(dot + 1) });
+            ev.m_PersistentCalls.Add(new PersistentCall { target = target, methodName = listener.Substring(dot + 1), argument = argument });
         }
 
         // ---------------------------------------------------------------- assets
@@ -442,6 +452,10 @@ namespace PrivaNia.Player
             else if (type == typeof(Texture2D))
             {
                 made = new Texture2D(100, 100);
+            }
+            else if (type == typeof(RenderTexture))
+            {
+                made = new RenderTexture(100, 100, 24);
             }
             else if (type == typeof(AudioClip))
             {

@@ -12,6 +12,8 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string methodName;
+        /// <summary>The constant argument set in the inspector (an int, float, bool or string), or null.</summary>
+        public object argument;
     }
 
     /// <summary>
@@ -65,6 +67,11 @@ namespace UnityEngine.Events
 
         private static void InvokePersistent(PersistentCall call, Type argType, object arg)
         {
+            if (call.argument != null)
+            {
+                argType = call.argument.GetType();
+                arg = call.argument;
+            }
             MethodInfo method = FindMethod(call.target.GetType(), call.methodName, argType);
             if (method == null)
             {
