@@ -1,0 +1,228 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using PrivaNia.Communication.Model;
+using PrivaNia.Communication.Requests;
+using PrivaNia.DataHandling;
+using PrivaNia.Presentation;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace PrivaNia.Tests
+{
+    /// <summary>Jobs E31–E36: summaries, story changes, activity and journal, story end, publish, export tool.</summary>
+    public class StoryEndJobsTests : PlayerFixture
+    {
+        private static readonly string[] Parts = { "1 - Aquí comienza", "2 - Algo sucede", "3 - Aquí termina" };
+        private readonly string credential;
+
+        public StoryEndJobsTests()
+        {
+            Player.Start();
+            credential = Register("Ana");
+        }
+
+        /// <summary>
+        /// A story saved by the app's own saver as its views save it: the characters (slots in order), then each
+        /// stage with the scenario, music and element of the content data, its text and its screenshot.
+        /// </summary>
+        private int SaveStory(string name, int stages, params string[] characters)
+        {
+            IStorySaver saver = DataSavingUtility.CreateStorySaverForPlatform();
+            byte[] png = new Texture2D(8, 4).EncodeToPNG();
+            Story story = null;
+            saver.SaveStory(name, -1, s => story = s, null);
+            for (int i = 0; i < characters.Length; i++)
+            {
+                saver.SaveStoryCharacter(new StoryCharacterRequest
+                {
+                    name = characters[i], age = "8", likes = "Correr", dislikes = "La lluvia", other = "Valiente", slot_index = i,
+                    character_contexture_id = 1, character_head_id = 2, character_face_id = 1, character_body_id = 1, character_expression_id = 0,
+                    story_id = story.id, thumb = png, icon = png, thumb_file_name = $"{story.id}_{i}_t.png", icon_file_name = $"{story.id}_{i}_i.png"
+                }, story.id, null, null);
+            }
+            for (int i = 0; i < stages; i++)
+            {
+                var request = new PhaseRequest
+                {
+                    story_id = story.id, stage_id = 1, music_asset_id = 1, phase_status_id = 3, order = i, text = "Texto " + (i + 1), is_day = 1,
+                    is_finished = 1, assets = new[] { new PhaseAsset { asset_id = 1, scale = 1 } }, characters = new PhaseCharacter[0]
+                };
+                saver.SavePhase(request, phase => saver.SavePhaseImage(story.id, phase.id, png, $"{story.id}_{i}.png", null, null), null);
+            }
+            return story.id;
+        }
+
+        /// <summary>The only story, saved, then My stories → the story → continue: the view its progress asks for.</summary>
+        private void ContinueStory(string name, int stages, params string[] characters)
+        {
+            SaveStory(name, stages, characters.Length > 0 ? characters : new[] { "Lobo" });
+            Do("click startButton", "click actionButton", "click backButton", "click story1/storyPreviewPanel/editButton", "click continueStoryInViewButton");
+        }
+
+        /// <summary>
+        /// A view of another issue's scene ends (its scene is not built in this branch): the navigator hears its
+        /// end message as it would, e.g. StageSummary's after a stage is saved.
+        /// </summary>
+        private void Ended(Enum message)
+        {
+            var navigator = UnityEngine.Object.FindObjectOfType<PrivaNiaNavigator>();
+            typeof(PrivaNiaNavigator).GetMethod("OnFinish" + message.GetType().Name.Replace("EndMessage", ""), BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(navigator, new object[] { message });
+            Player.Settle();
+            Shown = Player.Output();
+        }
+
+        /// <summary>The scene of the view the navigator went to last.</summary>
+        private string Opened()
+        {
+            var navigator = UnityEngine.Object.FindObjectOfType<PrivaNiaNavigator>();
+            object data = typeof(UINavigationController).GetField("currentViewSceneData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigator);
+            return ((ViewSceneData)data).sceneName;
+        }
+
+        private T Asset<T>(string name) => (T)(object)Player.Builder.Asset(name, typeof(T));
+
+        private StoryEdition Edition => Asset<StoryEditionData>("storyEditionData").data;
+
+        private string Export(string path) => Path.Combine(ExportsFolder, path);
+
+        private string StoryFile(int id) => File.ReadAllText(Path.Combine(DataFolder, credential, "story_" + id, "story.json"));
+
+        /// <summary>The server stand-in on a free port, the URL asset pointed at it, a new story linked to an activity.</summary>
+        private Process StartNewStoryWithActivity(string code)
+        {
+            string root = Path.GetDirectoryName(Path.GetDirectoryName(PrivaNia.Player.PlayerSession.FindAssetsFolder()));
+            int port = FreePort();
+            Process server = Process.Start(new ProcessStartInfo("dotnet", $"run --project stubs/Server --no-build -- --urls http://127.0.0.1:{port}")
+            {
+                WorkingDirectory = root, RedirectStandardOutput = true, RedirectStandardError = true
+            });
+            string line;
+            while ((line = server.StandardOutput.ReadLine()) != null && !line.Contains("Listening on")) { }
+            PointServerAt("http://127.0.0.1:" + port);
+            Do("click startButton", "click actionButton", "type activityCodeInputField " + code, "click viewActivityButton", "click useActivityButton");
+            return server;
+        }
+
+        // ---------------------------------------------------------------- the jobs
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void E31_TheStorySummaryShowsTheStorySoFarAndContinuesToTheNextStagesChanges(int stages)
+        {
+            ContinueStory("Cuento", stages);
+            Ended(StageSummaryEndMessage.ContinuedToNextStage);
+
+            Assert.Contains("storyNameText: \"Cuento\"", Shown);
+            Assert.Contains("characterNameText: \"Lobo\"", Shown);
+            Assert.Equal(stages, Enumerable.Range(0, 3).Count(i => IsShown($"stageEditButtons[{i}]")));
+
+            Do("click continueButton", "click actionButton");
+            Assert.True(IsShown("StoryChanges/StoryChangesView"));
+            Assert.True(IsShown($"headerSprites[{stages}]"));
+        }
+
+        [Theory]
+        [InlineData(1, "goSomewhere/emptyPanel/addButton", "ScenarioCatalog")]
+        [InlineData(2, "findSomeone/emptyPanel/addButton", "CharacterEditor")]
+        [InlineData(1, "findSomething/emptyPanel/addButton", "ElementCatalog")]
+        [InlineData(2, "continueButton", "ImmersiveStage")]
+        public void E32_StoryChangesOpenTheCatalogsAndContinueToTheStage(int stages, string button, string scene)
+        {
+            ContinueStory("Cuento", stages);
+            Assert.True(IsShown($"headerSprites[{stages}]"));
+
+            Do("click " + button);
+            Assert.Equal(scene, Opened());
+            Assert.Equal(stages, Edition.stageBeingEditedIndex);
+        }
+
+        [Fact]
+        public void E33_TheActivityDetailsShowTheLinkedActivityAndTheJournalIsKept()
+        {
+            using Process server = StartNewStoryWithActivity("ABC123");
+            try
+            {
+                // The new story's last stage saved: StageSummary hands over to the story end.
+                Ended(StageSummaryEndMessage.ContinuedToFinish);
+                Do("click activityButton");
+                Assert.Contains("titleField: \"Un día en el bosque\"", Shown);
+                Assert.Contains("teacherNameField: \"Marta Rojas\"", Shown);
+
+                Do("toggle stepsToggles[1]", "type difficultyExperienceInputFields[0] Me costó el final", "click returnButton");
+                Assert.True(IsShown("StoryEnd/StoryEndView"));
+                Do("click activityButton");
+                Assert.Contains("stepsToggles[1]: toggle on", Shown);
+                Assert.Contains("difficultyExperienceInputFields[0]: input \"Me costó el final\"", Shown);
+            }
+            finally
+            {
+                server.Kill(true);
+            }
+        }
+
+        [Fact]
+        public void E34_TheStoryEndRenamesTheStoryAndGoesOnToPublish()
+        {
+            ContinueStory("Cuento", 3);
+            Assert.Contains("storyNameField: input \"Cuento\"", Shown);
+
+            Do("type storyNameField El bosque", "click continueButton");
+            Assert.Contains("storyDescriptionText: \"El bosque, por Ana-0000\"", Shown);
+            Assert.Contains("\"name\": \"El bosque\"", StoryFile(1));
+        }
+
+        [Fact]
+        public void E35_PublishExportsContentTextAndSheetsAndOpensTheSharingSite()
+        {
+            ContinueStory("Cuento", 3);
+            Do("click continueButton", "click downloadContentButton", "click downloadElementsButton");
+            Do("click downloadContentButton", "click downloadStoryButton", "click downloadContentButton", "click downloadCharactersSheetsButton");
+
+            string stage = Export("Cuento - Elementos de la historia/" + Parts[2]);
+            Assert.True(new Texture2D(1, 1).LoadImage(File.ReadAllBytes(Path.Combine(stage, "Escenario/Bosque.png"))));
+            Assert.True(File.Exists(Path.Combine(stage, "Objetos/Pelota/Pelota.png")));
+            foreach (string wav in new[] { "Ambiente sonoro/music1Content.wav", "Objetos/Pelota/Pelota.wav" })
+            {
+                byte[] bytes = File.ReadAllBytes(Path.Combine(stage, wav));
+                Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(bytes, 0, 4));
+                Assert.Equal(44 + 2 * 2000, bytes.Length);
+            }
+            Assert.Equal("Texto 3", File.ReadAllText(Export("Cuento - Historia/" + Parts[2] + "/Texto.txt")));
+            Assert.True(File.Exists(Export("Cuento - Historia/" + Parts[2] + "/Captura.png")));
+            Assert.Contains("- Nombre: Lobo", File.ReadAllText(Export("Cuento - Fichas de personajes/0 - Lobo/Ficha de personaje.txt")));
+            Assert.True(File.Exists(Export("Cuento - Fichas de personajes/0 - Lobo/Lobo.png")));
+
+            Do("click goToWebsiteButton");
+            Assert.Contains("OpenURL: http://127.0.0.1:5080/share", Shown);
+            Assert.True(IsShown("galleryStoriesViewer"));
+        }
+
+        [Fact]
+        public void E36_TheExportToolPhotographsTheChosenCharacterWithItsExpression()
+        {
+            ContinueStory("Cuento", 3, "Lobo", "Zorro");
+            Do("click continueButton", "click downloadContentButton", "click downloadCharactersButton");
+            Assert.Contains("characterNameText: \"Zorro\"", Shown);
+
+            Do("click characterIconButton[1]/characterAddedPanel/characterFaceButton", "click expressionButtons[2]");
+            Assert.False(IsShown("characterSpawnPoints[0]/character(Clone)"));
+            Assert.Equal("facialExpressions[2]", Player.Find("characterSpawnPoints[1]/character(Clone)").GetComponentInChildren<CharacterBody>().Face.sprite.name);
+            Assert.True(Player.Find("expressionButtons[2]").GetComponent<Outline>().enabled);
+
+            Do("click takePhotoButton", "click savePhotoButton");
+            Assert.False(IsShown("previewPanel"));
+            var photo = new Texture2D(1, 1);
+            Assert.True(photo.LoadImage(File.ReadAllBytes(Export("Zorro.png"))));
+            Assert.Equal(100, photo.width);
+
+            Do("click returnButton");
+            Assert.True(IsShown("StoryPublish/StoryPublishView"));
+        }
+    }
+}
