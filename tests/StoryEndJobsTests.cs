@@ -224,5 +224,128 @@ namespace PrivaNia.Tests
             Do("click returnButton");
             Assert.True(IsShown("StoryPublish/StoryPublishView"));
         }
+
+        // ---------------------------------------------------------------- the rules they rest on
+
+        [Fact]
+        public void TheSummaryShowsAStagesDetailsAndItsEditButtonReopensThatStage()
+        {
+            ContinueStory("Cuento", 2);
+            Ended(StageSummaryEndMessage.ContinuedToNextStage);
+            Do("click stageDetailsButtons[1]");
+            Assert.Contains("titleText: \"Etapa 2\"", Shown);
+            Assert.Contains("storyText: \"Texto 2\"", Shown);
+
+            Do("click stageEditButtons[1]");
+            Assert.Equal("ImmersiveStage", Opened());
+            Assert.Equal(1, Edition.stageBeingEditedIndex);
+            Assert.Equal(1, Edition.lastCompletedStageIndex);
+        }
+
+        [Fact]
+        public void ContinuingWithoutChangesCarriesThePreviousStagesScenarioAndMusic()
+        {
+            ContinueStory("Cuento", 1);
+            Assert.Contains("continueButtonText: \"Continuar sin cambios\"", Shown);
+            Do("click continueButton");
+            StageScenario[] scenarios = Asset<StageScenariosData>("stageScenariosData").data.scenariosPerStage;
+            StageMusic[] music = Asset<StagesMusicData>("stagesMusicData").data.musicPerStage;
+            Assert.Equal("Bosque", scenarios[1].ObjectName);
+            Assert.Same(scenarios[0], scenarios[1]);
+            Assert.Same(music[0], music[1]);
+        }
+
+        [Theory]
+        [InlineData(2)]
+        [InlineData(4)]
+        public void FindingSomeoneTakesTheFirstFreeSlotUnlessTheStoryIsFull(int characters)
+        {
+            ContinueStory("Cuento", 1, new[] { "Lobo", "Zorro", "Oso", "Gato" }.Take(characters).ToArray());
+            Do("click findSomeone/emptyPanel/addButton");
+            if (characters == 4)
+            {
+                Assert.Contains("addButton: button disabled", Shown);
+                Assert.Equal("StoryChanges", Opened());
+                return;
+            }
+            StoryCharacters story = Asset<StoryCharactersData>("storyCharactersData").data;
+            Assert.Equal(2, story.nextSlotToAddIndex);
+            Assert.True(story.isAddingThroughChanges);
+        }
+
+        [Theory]
+        [InlineData("XYZ789", true, false)]
+        [InlineData("CIU456", false, false)]
+        public void TheJournalShowsTheSectionsTheActivityAsksFor(string code, bool storyStructure, bool difficulty)
+        {
+            using Process server = StartNewStoryWithActivity(code);
+            try
+            {
+                Ended(StageSummaryEndMessage.ContinuedToFinish);
+                Do("click activityButton");
+                Assert.Equal(storyStructure || difficulty, IsShown("journalTab"));
+                Assert.Equal(storyStructure, IsShown("journalTab/journalView/storySection"));
+                Assert.Equal(difficulty, IsShown("journalTab/journalView/difficultySection"));
+            }
+            finally
+            {
+                server.Kill(true);
+            }
+        }
+
+        [Fact]
+        public void LeavingTheEndKeepsTheSavedNameAndAStoryWithoutActivityHasNoActivityButton()
+        {
+            ContinueStory("Cuento", 3);
+            Assert.False(IsShown("activityButton"));
+            Do("type storyNameField Otro nombre", "click exitButton");
+            Assert.True(IsShown("galleryStoriesViewer"));
+            Assert.Contains("\"name\": \"Cuento\"", StoryFile(1));
+        }
+
+        [Fact]
+        public void EditingAStageFromTheEndReopensThatStage()
+        {
+            ContinueStory("Cuento", 3);
+            Do("click stageEditButtons[2]");
+            Assert.Equal("ImmersiveStage", Opened());
+            Assert.Equal(2, Edition.stageBeingEditedIndex);
+            Assert.False(Edition.isComplete);
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void TheExportsWriteOneFolderPerSavedStageInStageOrder(int stages)
+        {
+            int id = SaveStory("Cuento", stages, "Lobo");
+            IContentExporter exporter = ContentExporterCreator.GetContentExporter();
+            exporter.ExportStoryText(id);
+            exporter.ExportStoryContent(id);
+            Player.Settle();
+            string log = Player.Output();
+
+            for (int i = 0; i < 3; i++)
+            {
+                string text = Export($"Cuento - Historia/{Parts[i]}/Texto.txt");
+                Assert.Equal(i < stages ? "Texto " + (i + 1) : null, File.Exists(text) ? File.ReadAllText(text) : null);
+                string content = Export($"Cuento - Elementos de la historia/{Parts[i]}/");
+                Assert.Equal(i < stages, File.Exists(content + "Escenario/Bosque.png") && File.Exists(content + "Ambiente sonoro/music1Content.wav"));
+            }
+            // The content export always writes three stages: with fewer saved, it stops at the first missing one.
+            Assert.Equal(stages < 3, log.Contains("error: Could not export the files"));
+        }
+
+        [Fact]
+        public void DiscardingThePhotoClosesThePreviewAndWritesNothing()
+        {
+            ContinueStory("Cuento", 3);
+            Do("click continueButton", "click downloadContentButton", "click downloadCharactersButton", "click takePhotoButton");
+            Assert.True(IsShown("previewPanel/discardPhotoButton"));
+            Do("click discardPhotoButton");
+            Assert.False(IsShown("previewPanel"));
+            Assert.False(Directory.Exists(ExportsFolder) && Directory.EnumerateFileSystemEntries(ExportsFolder).Any());
+        }
     }
 }
