@@ -113,7 +113,7 @@ namespace PrivaNia.Tests
         [Theory]
         [InlineData(1)]
         [InlineData(2)]
-        public void E31_TheStorySummaryShowsTheStorySoFarAndContinuesToTheNextStagesChanges(int stages)
+        public void TheStorySummaryShowsTheStorySoFarAndContinuesToTheNextStagesChanges(int stages)
         {
             ContinueStory("Cuento", stages);
             Ended(StageSummaryEndMessage.ContinuedToNextStage);
@@ -132,7 +132,7 @@ namespace PrivaNia.Tests
         [InlineData(2, "findSomeone/emptyPanel/addButton", "CharacterEditor")]
         [InlineData(1, "findSomething/emptyPanel/addButton", "ElementCatalog")]
         [InlineData(2, "continueButton", "ImmersiveStage")]
-        public void E32_StoryChangesOpenTheCatalogsAndContinueToTheStage(int stages, string button, string scene)
+        public void StoryChangesOpenTheCatalogsAndContinueToTheStage(int stages, string button, string scene)
         {
             ContinueStory("Cuento", stages);
             Assert.True(IsShown($"headerSprites[{stages}]"));
@@ -143,7 +143,7 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
-        public void E33_TheActivityDetailsShowTheLinkedActivityAndTheJournalIsKept()
+        public void TheActivityDetailsShowTheLinkedActivityAndTheJournalIsKept()
         {
             using Process server = StartNewStoryWithActivity("ABC123");
             try
@@ -167,7 +167,7 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
-        public void E34_TheStoryEndRenamesTheStoryAndGoesOnToPublish()
+        public void TheStoryEndRenamesTheStoryAndGoesOnToPublish()
         {
             ContinueStory("Cuento", 3);
             Assert.Contains("storyNameField: input \"Cuento\"", Shown);
@@ -178,7 +178,7 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
-        public void E35_PublishExportsContentTextAndSheetsAndOpensTheSharingSite()
+        public void PublishExportsContentTextAndSheetsAndOpensTheSharingSite()
         {
             ContinueStory("Cuento", 3);
             Do("click continueButton", "click downloadContentButton", "click downloadElementsButton");
@@ -204,7 +204,7 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
-        public void E36_TheExportToolPhotographsTheChosenCharacterWithItsExpression()
+        public void TheExportToolPhotographsTheChosenCharacterWithItsExpression()
         {
             ContinueStory("Cuento", 3, "Lobo", "Zorro");
             Do("click continueButton", "click downloadContentButton", "click downloadCharactersButton");
