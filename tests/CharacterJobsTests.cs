@@ -131,7 +131,7 @@ namespace PrivaNia.Tests
             saver.SaveStory("Cuento", -1, story => saver.SavePhase(new PhaseRequest { story_id = story.id, stage_id = 1, music_asset_id = 1 }, null, null), null);
             Do("click startButton", "click actionButton", "click backButton", "click story1/storyPreviewPanel/editButton", "click continueStoryInViewButton");
 
-            Do("click findSomeone/addButton", "click bodyTypeButtons[1]", "click saveHumanoidButton");
+            Do("click findSomeone/emptyPanel/addButton", "click bodyTypeButtons[1]", "click saveHumanoidButton");
             Assert.DoesNotContain("characterSelectorButtons[1]", Shown);
             Do("type nameField Zorro", "click continueButton");
             Assert.Contains("nodeText: \"Zorro\"", Shown);
