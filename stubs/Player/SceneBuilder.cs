@@ -99,6 +99,9 @@ namespace PrivaNia.Player
             var go = new GameObject((string)spec["name"] ?? "GameObject");
             go.AddComponent<RectTransform>();
             if (parent != null) go.transform.SetParent(parent, false);
+            // What Unity's scene file holds for the object itself: its tag and its local position.
+            if (spec["tag"] != null) go.tag = (string)spec["tag"];
+            if (spec["position"] is JObject p) go.transform.localPosition = new Vector3((float?)p["x"] ?? 0f, (float?)p["y"] ?? 0f, (float?)p["z"] ?? 0f);
             var listed = new List<Type>();
             foreach (JToken c in spec["components"] as JArray ?? new JArray())
             {
@@ -428,7 +431,7 @@ namespace PrivaNia.Player
             return Placeholder(name, type);
         }
 
-        /// <summary>Blank art and sound: a white 100×100 sprite, a second of silence, an empty object.</summary>
+        /// <summary>Blank art and sound: a white 100×100 sprite or texture (a render target too), a second of silence, an empty object.</summary>
         private Object Placeholder(string name, Type type)
         {
             string key = type.Name + ":" + name;
@@ -442,6 +445,10 @@ namespace PrivaNia.Player
             else if (type == typeof(Texture2D))
             {
                 made = new Texture2D(100, 100);
+            }
+            else if (type == typeof(RenderTexture))
+            {
+                made = new RenderTexture(100, 100, 24);
             }
             else if (type == typeof(AudioClip))
             {
