@@ -141,7 +141,8 @@ namespace PrivaNia.Player
                             break;
                         }
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
-                    case "press": Press(Find(rest)); break;
+                    // A press lasts one frame before it prints: a release next is a quick click, not a long hold.
+                    case "press": Press(Find(rest)); RunFrames(1); return Output();
                     case "drag":
                         {
                             string[] xy = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -334,6 +335,9 @@ namespace PrivaNia.Player
                     case Text t when !string.IsNullOrEmpty(t.text) && go.GetComponentInParent<InputField>() == null: parts.Add($"\"{t.text}\""); break;
                     case VideoPlayer v: parts.Add(v.isPlaying ? $"video playing {v.time:0.#}s" : "video stopped"); break;
                     case AudioSource a when a.isPlaying && a.clip != null: parts.Add("plays " + a.clip.name); break;
+                    // What the pointer can take hold of: a world object with a 2D collider, a UI handle.
+                    case Collider2D _: parts.Add("collider"); break;
+                    case IPointerDownHandler _ when !(c is Selectable): parts.Add("handle"); break;
                 }
             }
             return parts.Count == 0 ? "" : ": " + string.Join(", ", parts);
