@@ -60,6 +60,18 @@ namespace PrivaNia.Player
             return found;
         }
 
+        private static Type FindTypeOrNull(string name)
+        {
+            try
+            {
+                return FindType(name);
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+        }
+
         private static readonly Dictionary<string, string> ConcreteFor = new Dictionary<string, string>
         {
             ["TMP_Text"] = "TextMeshProUGUI", ["Graphic"] = "Image", ["MaskableGraphic"] = "Image",
@@ -391,8 +403,11 @@ namespace PrivaNia.Player
         private void AddListener(UnityEventBase ev, string listener)
         {
             int dot = listener.LastIndexOf('.');
-            Type type = FindType(listener.Substring(0, dot));
-            Component target = built.Concat(Engine.Objects()).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null)
+            string owner = listener.Substring(0, dot);
+            // "objectName.Method" (no type of that name): a call on the GameObject itself, e.g. a toggle's SetActive of a panel.
+            GameObject named = FindTypeOrNull(owner) == null ? built.Concat(Engine.Objects()).FirstOrDefault(g => g.name == owner) : null;
+            Type type = named != null ? null : FindType(owner);
+            Object target = named ?? (Object)built.Concat(Engine.Objects()).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null)
                 ?? throw new ArgumentException("Scenes.json: no " + type.Name + " for the listener " + listener);
             ev.m_PersistentCalls.Add(new PersistentCall { target = target, methodName = listener.Substring(dot + 1) });
         }
