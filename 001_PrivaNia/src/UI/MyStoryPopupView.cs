@@ -136,7 +136,7 @@ namespace PrivaNia.UI
         public void AddWordToList(string word)
         {
             TMP_Text wordChipText = Instantiate(wordChipPrefab, wordListContainer)
-                .GetComponentInChildren<TMP_Text>();
+                .GetComponentInChildren<TMP_Text>(true);
             wordChipText.SetText(word);
         }
 
