@@ -83,6 +83,8 @@ namespace PrivaNia.Tests
         private static void Near(Vector3 expected, Vector3 actual) =>
             Assert.True(Vector3.Distance(expected, actual) < 0.01f, $"expected {expected}, got {actual}");
 
+        private static float R(float value) => (float)Math.Round(value, 2);
+
         private static float CameraX => Camera.main.transform.position.x;
 
         private T Asset<T>(string name) where T : ScriptableObject => (T)Player.Builder.Asset(name, typeof(T));
@@ -277,6 +279,97 @@ namespace PrivaNia.Tests
             var screenshot = new Texture2D(1, 1);
             screenshot.LoadImage(File.ReadAllBytes(Path.Combine(DataFolder, "Ana-0000", "images", "phases", "1_1.png")));
             Assert.Equal(100, screenshot.width);
+        }
+
+        [Fact]
+        public void ResizingIsClampedAndKeepsTheAspect()
+        {
+            SaveStoryAndOpenStage();
+            Transform ball = Piece("object(Clone)");
+            Do("press object(Clone)", "release");
+
+            // Dragged sideways only, the lower side is raised to the other: both grow alike.
+            Do("press topRightControl", To(new Vector3(3.75f, -1.75f, 0)), "release");
+            Near(new Vector3(1.5f, 1.5f, 0.5f), ball.localScale);
+            Do("press topRightControl", To(new Vector3(8, 3, 0)), "release");
+            Near(new Vector3(2, 2, 0.5f), ball.localScale);
+            Do("press topRightControl", To(new Vector3(2, -3, 0)), "release");
+            Near(new Vector3(0.1f, 0.1f, 0.5f), ball.localScale);
+
+            // A flipped piece stays mirrored.
+            Do("press flipControl", "release", "press topRightControl", To(new Vector3(3.5f, -1.5f, 0)), "release");
+            Near(new Vector3(-1, 1, 0.5f), ball.localScale);
+        }
+
+        [Fact]
+        public void AMovedPieceKeepsItsCentreInView()
+        {
+            SaveStoryAndOpenStage();
+            Transform ball = Piece("object(Clone)");
+            Do("press object(Clone)", "release", "press selectionOutline", "drag 1284 -500", "release");
+            Near(new Vector3(3, -5, 0), ball.position);
+
+            // Held at the right edge, the stage scrolls along to its end; the piece stays on the view's edge.
+            Do("press selectionOutline", "drag 2500 324", "release");
+            Assert.Equal(CameraLimit, CameraX, 2);
+            Near(new Vector3(CameraLimit + HalfViewWidth, -2, 0), ball.position);
+        }
+
+        [Fact]
+        public void TheCameraStaysWithinTheScenario()
+        {
+            SaveStoryAndOpenStage();
+            Do("press bosque(Clone)", "drag -3000 540", "release");
+            Assert.Equal(CameraLimit, CameraX, 2);
+            Assert.Contains("minimapSlider: slider 1,", Shown);
+
+            Do("press bosque(Clone)", "drag 5000 540", "release", "key LeftArrow");
+            Assert.Equal(-CameraLimit, CameraX, 2);
+            Assert.Contains("minimapSlider: slider 0,", Shown);
+        }
+
+        [Fact]
+        public void SavingAnEditedStageUpdatesItsPhaseAndReopeningRestoresIt()
+        {
+            SaveStoryAndOpenStage();
+            Do("press object(Clone)", "release", "press selectionOutline", To(new Vector3(1, -2, 0)), "release",
+                "press topRightControl", To(new Vector3(1.75f, -1.25f, 0)), "release",
+                "press rotationControl", To(new Vector3(0.25f, -2.75f, 0)), "release", "press flipControl", "release");
+            Do("press character(Clone)#1", "release");
+            Vector3 joint = Piece("character(Clone)#1").GetComponentInChildren<CharacterBody>().RightHandJoint.position;
+            Do("press rightHandKnob", To(joint + new Vector3(1, 1, 0)), "release", "press flipControl", "release", "press bosque(Clone)", "release");
+            Do("toggle leftButton", "click addCharactersButton", "click characterSlots[1]/characterAddedPanel/visibilityToggle",
+                "click characterSlots[0]/characterAddedPanel/changeExpressionButton", "click expressionButtons[2]", "click dismissButton");
+            Do("click addMusicButton", "click track1", "click selectMusicButton");
+            Do("click finishButton", "click continueButton", "click acceptButton");
+
+            Phase phase = JsonUtility.FromJson<Phase>(File.ReadAllText(Path.Combine(StoryFolder, "phase_1", "phase.json")));
+            Assert.Equal(2, phase.music_asset_id);
+            // Changing Lobo's expression brought the camera to him.
+            Assert.Equal(-3f, phase.stage_position_x, 3);
+            PhaseAsset ball = phase.assets[0];
+            Assert.Equal((1f, -2f, 1.5f, 90f, 1), (R(ball.position_x), R(ball.position_y), R(ball.scale), R(ball.rotation), ball.horizontal_flip));
+            PhaseCharacter lobo = phase.characters[0], oveja = phase.characters[1];
+            Assert.Equal((1, 2, 0, 1f, 1f), (lobo.horizontal_flip, lobo.expression_id, lobo.is_hidden, R(lobo.right_hand_position_x), R(lobo.right_hand_position_y)));
+            Assert.Equal(1, oveja.is_hidden);
+            Assert.EndsWith("1_0.png", phase.images[0].file_url);
+
+            Player.Dispose();
+            using var again = new PrivaNia.Player.PlayerSession(DataFolder, ExportsFolder);
+            again.Start();
+            again.Do("type loginInputField Ana-0000");
+            again.Do("click loginButton");
+            Assert.Contains("Ambient: plays calma", OpenStage(again));
+            Assert.Equal(-3f, CameraX, 3);
+            Transform ballAgain = again.Find("object(Clone)").transform, loboAgain = again.Find("character(Clone)").transform;
+            Near(new Vector3(1, -2, 0), ballAgain.position);
+            Near(new Vector3(-1.5f, 1.5f, 1.5f), ballAgain.localScale);
+            Assert.Equal(90f, ballAgain.eulerAngles.z, 2);
+            Near(new Vector3(-1, 1, 1), loboAgain.localScale);
+            CharacterBody body = loboAgain.GetComponentInChildren<CharacterBody>();
+            Near(new Vector3(1, 1, 0), body.RightHandTarget.localPosition);
+            Assert.Same(((CharacterFaceContentData)again.Builder.Asset("face1Content", null)).facialExpressions[2], body.Face.sprite);
+            Assert.Single(again.Find("charactersContainer").GetComponentsInChildren<CharacterBody>());
         }
     }
 }
