@@ -223,6 +223,7 @@ namespace PrivaNia.Tests
             Transform lobo = Piece("character(Clone)#1"), oveja = Piece("character(Clone)#2");
             Do("toggle leftButton", "click addCharactersButton", "click characterSlots[1]/characterAddedPanel/visibilityToggle");
             Assert.False(oveja.gameObject.activeSelf);
+            Assert.False(IsShown("expressionButtons[3]"));
 
             Do("click characterSlots[0]/characterAddedPanel/changeExpressionButton", "click expressionButtons[3]");
             Assert.Same(Asset<CharacterFaceContentData>("face1Content").facialExpressions[3], lobo.GetComponentInChildren<CharacterBody>().Face.sprite);
