@@ -60,6 +60,18 @@ namespace PrivaNia.Player
             return found;
         }
 
+        private static Type FindTypeOrNull(string name)
+        {
+            try
+            {
+                return FindType(name);
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+        }
+
         private static readonly Dictionary<string, string> ConcreteFor = new Dictionary<string, string>
         {
             ["TMP_Text"] = "TextMeshProUGUI", ["Graphic"] = "Image", ["MaskableGraphic"] = "Image",
@@ -99,6 +111,9 @@ namespace PrivaNia.Player
             var go = new GameObject((string)spec["name"] ?? "GameObject");
             go.AddComponent<RectTransform>();
             if (parent != null) go.transform.SetParent(parent, false);
+            // What Unity's scene file holds for the object itself: its tag and its local position.
+            if (spec["tag"] != null) go.tag = (string)spec["tag"];
+            if (spec["position"] is JObject p) go.transform.localPosition = new Vector3((float?)p["x"] ?? 0f, (float?)p["y"] ?? 0f, (float?)p["z"] ?? 0f);
             var listed = new List<Type>();
             foreach (JToken c in spec["components"] as JArray ?? new JArray())
             {
@@ -398,8 +413,11 @@ namespace PrivaNia.Player
                 listener = listener.Substring(0, open);
             }
             int dot = listener.LastIndexOf('.');
-            Type type = FindType(listener.Substring(0, dot));
-            Component target = built.Concat(Engine.Objects()).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null)
+            string owner = listener.Substring(0, dot);
+            // "objectName.Method" (no type of that name): a call on the GameObject itself, e.g. a toggle's SetActive of a panel.
+            GameObject named = FindTypeOrNull(owner) == null ? built.Concat(Engine.Objects()).FirstOrDefault(g => g.name == owner) : null;
+            Type type = named != null ? null : FindType(owner);
+            Object target = named ?? (Object)built.Concat(Engine.Objects()).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null)
                 ?? throw new ArgumentException("Scenes.json: no " + type.Name + " for the listener " + listener);
             ev.m_PersistentCalls.Add(new PersistentCall { target = target, methodName = listener.Substring(dot + 1), argument = argument });
         }
@@ -438,7 +456,7 @@ namespace PrivaNia.Player
             return Placeholder(name, type);
         }
 
-        /// <summary>Blank art and sound: a white 100×100 sprite, a second of silence, an empty object.</summary>
+        /// <summary>Blank art and sound: a white 100×100 sprite or texture (a render target too), a second of silence, an empty object.</summary>
         private Object Placeholder(string name, Type type)
         {
             string key = type.Name + ":" + name;
