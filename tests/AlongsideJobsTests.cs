@@ -1,10 +1,8 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using PrivaNia.Achievements;
-using PrivaNia.Audio;
-using PrivaNia.ImmersiveStage;
-using PrivaNia.Presentation;
+using PrivaNia.Communication.Requests;
+using PrivaNia.DataHandling;
 using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
@@ -14,49 +12,35 @@ namespace PrivaNia.Tests
     /// <summary>Jobs F37–F44: stars, help and hints, tutorials, notifications, volume, sounds, cursor, tabs.</summary>
     public class AlongsideJobsTests : PlayerFixture
     {
-        private ImmersiveStageView stageView;
+        /// <summary>Eighteen words, none of them the scenario's or the character's name.</summary>
+        private const string Words = "Había una vez una niña que vivía en una casa muy pequeña junto al río con su abuela";
 
-        /// <summary>
-        /// What the immersive stage builds when it opens on a stage: its view (not started here) and the help
-        /// events trigger over the story's data.
-        /// </summary>
-        private ImmersiveStageHelpEventsTrigger EnterStage(int stage, string scenario = "Bosque")
+        /// <summary>A new user's first story: named, one character with its sheet, the forest; its first stage opens.</summary>
+        private void NewStoryOnStage()
         {
-            var go = new GameObject("stage");
-            go.SetActive(false);
-            stageView = go.AddComponent<ImmersiveStageView>();
-            var item = ScriptableObject.CreateInstance<ScenarioItemData>();
-            item.name = scenario;
-            var scenarios = new StageScenarios();
-            for (int i = 0; i < 3; i++) scenarios.scenariosPerStage[i] = new StageScenario { contentObject = new AddressableContent<ScenarioContentData, ScenarioItemData> { item = item } };
-            return new ImmersiveStageHelpEventsTrigger(stageView, new StoryEdition { stageBeingEditedIndex = stage }, new StoryCharacters(), scenarios, new StageElements());
+            Player.Start();
+            Register("Ana");
+            Do("click startButton", "click actionButton", "click startNewStoryButton", "type nameInputField El bosque", "click continueButton",
+                "click actionButton", "click storyCharacterElements[0]/characterNotAddedOptionsPanel/addCharacterButton", "click bodyTypeButtons[1]",
+                "click saveHumanoidButton", "click continueButton", "click actionButton", "type nameField Lobo", "click continueButton",
+                "click selectScenarioButton");
         }
 
-        /// <summary>The story text as the stage's story pop-up hands it to the view.</summary>
-        private void Write(string text)
-        {
-            typeof(ImmersiveStageView).GetMethod("OnUpdateStoryText", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(stageView, new object[] { text });
-            Player.Settle();
-            Shown = Player.Output();
-        }
+        /// <summary>The stage-start notice dismissed and the two tutorials it leads to gone through.</summary>
+        private void PassTutorials() => Do("click bigNotificationDismissButton", "click nextButton", "click nextButton", "click nextButton");
 
-        /// <summary>The navigator opens a view as the stage's buttons ask it to (the stage is not built yet).</summary>
-        private void Open(ViewKind kind)
+        /// <summary>A story of two stages saved earlier by the app's own saver: My stories → the story → edit its second stage.</summary>
+        private void SavedStoryOnSecondStage()
         {
-            var navigator = Object.FindObjectOfType<PrivaNiaNavigator>();
-            typeof(PrivaNiaNavigator).GetMethod("LoadView", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(ViewKind) }, null)
-                .Invoke(navigator, new object[] { kind });
-            Player.Settle();
-            Shown = Player.Output();
-        }
-
-        private T Asset<T>(string name) => (T)(object)Player.Builder.Asset(name, typeof(T));
-
-        private LocalAchievementsStatus NewStory()
-        {
-            var status = new LocalAchievementsStatus();
-            Asset<LocalAchievementsStatusData>("localAchievementsStatusData").data = status;
-            return status;
+            Player.Start();
+            Register("Ana");
+            IStorySaver saver = DataSavingUtility.CreateStorySaverForPlatform();
+            saver.SaveStory("Cuento", -1, story =>
+            {
+                for (int i = 0; i < 2; i++) saver.SavePhase(new PhaseRequest { story_id = story.id, stage_id = 1, music_asset_id = 1, order = i, text = "Texto" }, null, null);
+            }, null);
+            Do("click startButton", "click actionButton", "click backButton", "click story1/storyPreviewPanel/editButton", "click stageEditButtons[1]",
+                "click bigNotificationDismissButton");
         }
 
         private static float Db(PrivaNia.Player.PlayerSession session, string parameter)
@@ -66,90 +50,84 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
-        public void AStarEarnedOnTheStageIsNotifiedKeptAndShownOnTheAchievementsView()
+        public void AStarEarnedOnTheStageIsNotifiedSavedAndShownOnTheAchievementsViewAndTheStage()
         {
-            Player.Start();
-            LocalAchievementsStatus status = NewStory();
-            EnterStage(0);
-            Write("Había una vez una niña que vivía en una casa muy pequeña junto al río con su abuela");
+            NewStoryOnStage();
+            PassTutorials();
+            Do("toggle rightButton", "type storyInputFields[0] " + Words);
             Assert.Contains("\"¡Ganaste una estrella!\"", Shown);
             Assert.Contains("\"Objetivo cumplido: <b>escribe más de 15 palabras</b>\"", Shown);
-            Assert.Equal(new[] { true, false, false }, status.unlocked.Take(3));
+            string objective = Directory.GetFiles(DataFolder, "story_objective.json", SearchOption.AllDirectories).Single();
+            Assert.Contains("\"objective_id\": 0,", File.ReadAllText(objective));
 
-            Open(ViewKind.Achievements);
-            Assert.True(IsShown("stars[0]/fillImage"));
-            Assert.False(IsShown("stars[1]/fillImage"));
+            Do("click achievementsButton");
+            Assert.True(IsShown("AchievementsView/stars/stars[0]/fillImage"));
+            Assert.False(IsShown("AchievementsView/stars/stars[1]/fillImage"));
             Assert.Contains("label: \"Nombra el escenario\"", Shown);
             Assert.Contains("titleField: \"Primera historia\"", Shown);
             Do("click AchievementsView/returnButton");
-            Assert.True(IsShown("Login/LoginView"));
+            Assert.True(IsShown("storyNavigationView/storyStructXsViews[0]/stars[0]"));
+            Assert.False(IsShown("storyNavigationView/storyStructXsViews[0]/stars[1]"));
         }
 
         [Fact]
         public void AMinuteIdleOnTheStageGivesAHintThatJoinsTheHelpCentre()
         {
-            Player.Start();
-            ImmersiveStageHelpEventsTrigger trigger = EnterStage(0);
-            trigger.Update(59f, false);
-            Assert.DoesNotContain("¿Necesitas una idea?", Do("show"));
-            trigger.Update(1f, false);
-            Do("show");
-            Assert.Contains("titleText: \"¿Necesitas una idea?\"", Shown);
+            NewStoryOnStage();
+            PassTutorials();
+            Assert.DoesNotContain("¿Necesitas una idea?", Shown);
+            Assert.Contains("titleText: \"¿Necesitas una idea?\"", Do("wait 60"));
 
-            Open(ViewKind.Help);
+            Do("click helpButton");
             Assert.Contains("title1: \"Etapa 1\"", Shown);
             Assert.Contains("\"El comienzo\"", Shown);
             Assert.Contains("\"¿Necesitas una idea?\"", Shown);
             Assert.DoesNotContain("\"El cambio\"", Shown);
-            var message = Object.FindObjectsOfType<PrivaNia.UI.HelpMessageContainer>().Single(m => m.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text == "¿Necesitas una idea?"));
-            Player.Click(message.GetComponentInChildren<ButtonSFX>().gameObject);
+            Player.Click(Player.Find("buttonSfx#2"));
             Player.RunFrames(1);
             Assert.Contains("Audio Source Locutions: plays Help4.audio", Player.Output());
+            Do("click HelpView/returnButton");
+            Assert.True(IsShown("ImmersiveStage/ImmersiveStageView"));
         }
 
         [Fact]
-        public void ATutorialGoesThroughEachSlideAndIsFinishedOnce()
+        public void TheStageStartsWithItsNoticeAndEachTutorialGoesThroughItsSlidesOnce()
         {
-            Player.Start("TutorialTest");
-            Do("key Keypad1");
-            Assert.Contains("slide1: \"Paso 1\"", Shown);
-            Do("key Keypad2");
-            Assert.False(IsShown("Tutorial Editar"));
+            NewStoryOnStage();
+            Assert.Contains("bitNotificationText: \"Cuenta dónde y con quién empieza tu historia.\"", Shown);
+            Do("click bigNotificationDismissButton");
+            Assert.True(IsShown("Tutorial Mi Historia/slide1"));
+            Assert.True(IsShown("myStoryPopupView"));
             Do("click nextButton");
-            Assert.Contains("slide2: \"Paso 2\"", Shown);
-            Assert.DoesNotContain("slide1", Shown);
+            Assert.True(IsShown("Tutorial General/slide1"));
+            Assert.False(IsShown("myStoryPopupView"));
             Do("click nextButton");
-            Assert.False(IsShown("nextButton"));
-            Do("key Keypad1");
-            Assert.False(IsShown("Tutorial General"));
-            Do("key Keypad2");
+            Assert.True(IsShown("Tutorial General/slide2"));
+            Assert.False(IsShown("Tutorial General/slide1"));
+            Do("click nextButton");
+            Assert.False(IsShown("tutorials/nextButton"));
+
+            Do("toggle leftButton");
             Assert.True(IsShown("Tutorial Editar/slide1"));
+            Do("click nextButton", "toggle leftButton", "toggle leftButton", "toggle rightButton");
+            Assert.False(IsShown("tutorials/nextButton"));
+            Do("click helpButton", "click HelpView/returnButton");
+            Assert.False(IsShown("bigNotificationDismissButton"));
         }
 
         [Fact]
-        public void NotificationsWaitWhilePausedShowUpToFiveAndTheNextShowsWhenOneIsDismissed()
+        public void NotificationsWaitWhileATutorialRunsAndAreDismissed()
         {
-            Player.Start();
-            var manager = NotificationManager.instance;
-            manager.PauseNotifications();
-            manager.AddGlobalAchievementNotification("Logro 1", "");
-            Do("wait 1");
-            var first = Object.FindObjectOfType<Notification>();
-            Assert.True(first.IsHidden());
-            manager.ResumeNotifications();
-            Do("wait 1");
-            Assert.False(first.IsHidden());
+            NewStoryOnStage();
+            Do("click bigNotificationDismissButton", "type storyInputFields[0] " + Words);
+            var star = Object.FindObjectOfType<Notification>();
+            Do("click nextButton", "click nextButton");
+            Assert.True(star.IsHidden());
+            Do("click nextButton");
+            Assert.False(star.IsHidden());
 
-            for (int i = 2; i <= 6; i++) manager.AddGlobalAchievementNotification("Logro " + i, "");
-            Do("wait 1");
-            var shown = Object.FindObjectsOfType<Notification>().OrderBy(n => n.GetComponentInChildren<TMPro.TMP_Text>().text).ToList();
-            Assert.Equal(5, shown.Count(n => !n.IsHidden()));
-            Assert.True(shown[5].IsHidden());
-
-            Player.Click(shown[0].transform.Find("closeButton").gameObject);
-            Do("wait 2");
-            Assert.DoesNotContain("Logro 1", Shown);
-            Assert.False(shown[5].IsHidden());
+            Do("click notification(Clone)/closeButton");
+            Assert.DoesNotContain("¡Ganaste una estrella!", Shown);
         }
 
         [Fact]
@@ -172,54 +150,46 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
-        public void SavedVolumesAreClampedToTheMixerRange()
-        {
-            Directory.CreateDirectory(DataFolder);
-            File.WriteAllText(Path.Combine(DataFolder, "PlayerPrefs.json"), "{\"MusicVolume\": 5, \"EffectsVolume\": 0}");
-            Player.Start();
-            Assert.Equal(0f, Db(Player, "MusicVolume"), 2);
-            Assert.Equal(-80f, Db(Player, "EffectsVolume"), 2);
-        }
-
-        [Fact]
         public void ButtonSoundsMusicAndAmbientTracksPlay()
         {
-            Player.Start();
+            SavedStoryOnSecondStage();
+            Assert.Contains("Current Ambient: plays aventura", Do("wait 2"));
             Do("click audioButton");
             Assert.Equal("clickSFX", GameObject.Find("Audio Source UI").GetComponent<AudioSource>().lastOneShotClip.name);
 
-            AmbientSoundSceneManager.sceneInstance.PlayAmbientSoundWithCrossFade(AudioClip.Create("bosque", 44100, 1, 44100, false));
-            Assert.Contains("Current Ambient: plays bosque", Do("wait 2"));
-
-            Open(ViewKind.Achievements);
+            Do("click cancelButton", "toggle rightButton", "click achievementsButton");
             Assert.Contains("Current Track: plays amb_introflutes", Do("wait 2"));
+            Assert.DoesNotContain("aventura", Shown);
         }
 
         [Fact]
         public void TheCursorChangesOverTheHelpTabsThatAreOpen()
         {
-            Player.Start();
-            Asset<StoryEditionData>("storyEditionData").data = new StoryEdition { stageBeingEditedIndex = 0 };
-            Open(ViewKind.Help);
+            SavedStoryOnSecondStage();
+            Do("click helpButton");
             Assert.Contains("log: SetCursor: cursor.texture hotspot (0.00, 0.00) Auto", Do("click tab1"));
-            Do("click tab2");
+            Do("click tab3");
             Assert.Contains("log: SetCursor: default", Shown);
             Assert.DoesNotContain("cursor.texture", Shown);
-            Assert.Contains("tab2: toggle off disabled", Shown);
+            Assert.Contains("tab3: toggle off disabled", Shown);
         }
 
         [Fact]
         public void TabsShowThePanelOfTheToggleThatIsOn()
         {
-            Player.Start();
-            Open(ViewKind.Help);
+            SavedStoryOnSecondStage();
+            Do("click helpButton");
+            Assert.Contains("tab2: toggle on", Shown);
+            Assert.True(IsShown("panel2"));
+            Assert.Contains("\"El cambio\"", Shown);
+            Assert.False(IsShown("panel1"));
+            Do("click tab1");
             Assert.True(IsShown("panel1"));
             Assert.False(IsShown("panel2"));
-            Do("click tab2");
-            Assert.True(IsShown("panel2"));
-            Assert.False(IsShown("panel1"));
-            Assert.Contains("tab1: toggle off", Shown);
+            Assert.Contains("tab2: toggle off", Shown);
         }
+
+        // ---------------------------------------------------------------- the rules they rest on
 
         [Fact]
         public void AnAchievementWithTwoPropertiesUnlocksWhenBothAreActiveAndOnce()
@@ -246,13 +216,39 @@ namespace PrivaNia.Tests
         [Fact]
         public void NamingTheScenarioCountsOnlyAsAWholeWord()
         {
+            NewStoryOnStage();
+            PassTutorials();
+            Do("toggle rightButton", "type storyInputFields[0] Los bosques");
+            Assert.DoesNotContain("nombra el escenario", Shown);
+            Do("type storyInputFields[0] Los bosques. ¡El Bosque!");
+            Assert.Contains("\"Objetivo cumplido: <b>nombra el escenario</b>\"", Shown);
+        }
+
+        [Fact]
+        public void AtMostFiveNotificationsShowAndTheNextShowsWhenOneIsDismissed()
+        {
             Player.Start();
-            LocalAchievementsStatus status = NewStory();
-            EnterStage(0);
-            Write("Los bosques");
-            Assert.False(status.unlocked[1]);
-            Write("Los bosques. ¡El Bosque!");
-            Assert.True(status.unlocked[1]);
+            var manager = NotificationManager.instance;
+            for (int i = 1; i <= 6; i++) manager.AddGlobalAchievementNotification("Logro " + i, "");
+            Do("wait 1");
+            var shown = Object.FindObjectsOfType<Notification>().OrderBy(n => n.GetComponentInChildren<TMPro.TMP_Text>().text).ToList();
+            Assert.Equal(5, shown.Count(n => !n.IsHidden()));
+            Assert.True(shown[5].IsHidden());
+
+            Player.Click(shown[0].transform.Find("closeButton").gameObject);
+            Do("wait 2");
+            Assert.DoesNotContain("Logro 1", Shown);
+            Assert.False(shown[5].IsHidden());
+        }
+
+        [Fact]
+        public void SavedVolumesAreClampedToTheMixerRange()
+        {
+            Directory.CreateDirectory(DataFolder);
+            File.WriteAllText(Path.Combine(DataFolder, "PlayerPrefs.json"), "{\"MusicVolume\": 5, \"EffectsVolume\": 0}");
+            Player.Start();
+            Assert.Equal(0f, Db(Player, "MusicVolume"), 2);
+            Assert.Equal(-80f, Db(Player, "EffectsVolume"), 2);
         }
     }
 }
