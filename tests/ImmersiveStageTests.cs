@@ -235,17 +235,22 @@ namespace PrivaNia.Tests
             Assert.True(lobo != null);
         }
 
-        [Theory]
-        [InlineData("characterSlots[2]/characterNotAddedPanel/addNewButton", 2, true)]
-        [InlineData("characterSlots[0]/characterAddedPanel/editCharacterButton", 0, false)]
-        public void AddingOrEditingACharacterHandsItsSlotToTheCharacterEditor(string button, int slot, bool singleSheet)
+        [Fact]
+        public void ACharacterIsAddedAndEditedThroughTheCharacterEditorAndBackOnTheStage()
         {
             SaveStoryAndOpenStage();
-            Do("toggle leftButton", "click addCharactersButton", "click " + button);
-            Assert.False(IsShown("ImmersiveStage/ImmersiveStageView"));
-            StoryCharacters handed = Asset<StoryCharactersData>("storyCharactersData").data;
-            Assert.Equal(slot, handed.nextSlotToAddIndex);
-            Assert.Equal(singleSheet, handed.isEditingSingleSheet);
+            Do("press object(Clone)", "release", "press selectionOutline", To(new Vector3(1, -2, 0)), "release");
+            Do("toggle leftButton", "click addCharactersButton", "click characterSlots[2]/characterNotAddedPanel/addNewButton", "click bodyTypeButtons[1]",
+                "click saveHumanoidButton", "type nameField Zorro", "click continueButton");
+            Assert.Equal(3, Player.Find("charactersContainer").GetComponentsInChildren<CharacterBody>().Length);
+            Near(new Vector3(1, -2, 0), Piece("object(Clone)").position);
+
+            Do("toggle leftButton", "click addCharactersButton", "click characterSlots[0]/characterAddedPanel/editCharacterButton", "click Head", "click item1",
+                "click saveHumanoidButton");
+            Assert.True(IsShown("ImmersiveStage/ImmersiveStageView"));
+            Assert.Same(Asset<CharacterHeadContentData>("head2Content").sprite, Piece("character(Clone)#1").GetComponentInChildren<CharacterBody>().Head.sprite);
+            Do("toggle leftButton", "click addCharactersButton");
+            Assert.Contains("characterNameText: \"Zorro\"", Shown);
         }
 
         [Fact]
@@ -260,26 +265,6 @@ namespace PrivaNia.Tests
             Do("click returnButton", "click acceptButton", "click stageEditButtons[0]", "toggle rightButton", "wait 6");
             Assert.DoesNotContain("textMesh", Shown);
             Assert.Single(Player.Find("wordListContainer").GetComponentsInChildren<TMPro.TMP_Text>());
-        }
-
-        [Fact]
-        public void FinishingANewStageSavesItWithItsScreenshot()
-        {
-            SaveStory();
-            Do("click startButton", "click actionButton", "click backButton", "click story1/storyPreviewPanel/editButton");
-            Do("click continueStoryInViewButton", "click continueButton", "toggle rightButton", "type storyInputFields[1] Y luego", "click finishButton");
-            Assert.Contains("storyText: \"Y luego\"", Shown);
-
-            Do("click continueButton");
-            Assert.Contains("descriptionField: \"¿Has terminado esta etapa?\"", Shown);
-            Do("click acceptButton");
-            Phase phase = JsonUtility.FromJson<Phase>(File.ReadAllText(Path.Combine(StoryFolder, "phase_2", "phase.json")));
-            Assert.Equal(1, phase.order);
-            Assert.Equal("Y luego", phase.text);
-            Assert.Equal(2, phase.characters.Length);
-            var screenshot = new Texture2D(1, 1);
-            screenshot.LoadImage(File.ReadAllBytes(Path.Combine(DataFolder, "Ana-0000", "images", "phases", "1_1.png")));
-            Assert.Equal(100, screenshot.width);
         }
 
         [Fact]

@@ -58,6 +58,22 @@ namespace PrivaNia.Tests
             return Player.Find("createdCredential").GetComponent<TMPro.TMP_InputField>().text;
         }
 
+        /// <summary>The open stage's text (stage 0 to 2) written, then the stage saved through its summary.</summary>
+        protected void FinishStage(int stage, string text) => Do("toggle rightButton", $"type storyInputFields[{stage}] {text}", "toggle rightButton",
+            "click finishButton", "click continueButton", "click acceptButton");
+
+        /// <summary>From the story namer: the story named, a humanoid named Lobo, the forest, and the three stages with a text each.</summary>
+        protected void WriteStory(string name)
+        {
+            Do("type nameInputField " + name, "click continueButton", "click actionButton", "click addCharacterButton#1", "click bodyTypeButtons[1]",
+                "click saveHumanoidButton", "click continueButton", "click actionButton", "type nameField Lobo", "click continueButton", "click selectScenarioButton");
+            for (int stage = 0; stage < 3; stage++)
+            {
+                if (stage > 0) Do("click continueButton", "click actionButton", "click continueButton");
+                FinishStage(stage, "Texto " + (stage + 1));
+            }
+        }
+
         /// <summary>Points the URL asset's Endpoints entry at a server of this machine.</summary>
         protected void PointServerAt(string baseUrl)
         {

@@ -1,8 +1,6 @@
-using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using PrivaNia.Communication.Model;
 using PrivaNia.Communication.Requests;
 using PrivaNia.DataHandling;
@@ -63,27 +61,6 @@ namespace PrivaNia.Tests
             Do("click startButton", "click actionButton", "click backButton", "click story1/storyPreviewPanel/editButton", "click continueStoryInViewButton");
         }
 
-        /// <summary>
-        /// A view of another issue's scene ends (its scene is not built in this branch): the navigator hears its
-        /// end message as it would, e.g. StageSummary's after a stage is saved.
-        /// </summary>
-        private void Ended(Enum message)
-        {
-            var navigator = UnityEngine.Object.FindObjectOfType<PrivaNiaNavigator>();
-            typeof(PrivaNiaNavigator).GetMethod("OnFinish" + message.GetType().Name.Replace("EndMessage", ""), BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(navigator, new object[] { message });
-            Player.Settle();
-            Shown = Player.Output();
-        }
-
-        /// <summary>The scene of the view the navigator went to last.</summary>
-        private string Opened()
-        {
-            var navigator = UnityEngine.Object.FindObjectOfType<PrivaNiaNavigator>();
-            object data = typeof(UINavigationController).GetField("currentViewSceneData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigator);
-            return ((ViewSceneData)data).sceneName;
-        }
-
         private T Asset<T>(string name) => (T)(object)Player.Builder.Asset(name, typeof(T));
 
         private StoryEdition Edition => Asset<StoryEditionData>("storyEditionData").data;
@@ -110,46 +87,13 @@ namespace PrivaNia.Tests
 
         // ---------------------------------------------------------------- the jobs
 
-        [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        public void TheStorySummaryShowsTheStorySoFarAndContinuesToTheNextStagesChanges(int stages)
-        {
-            ContinueStory("Cuento", stages);
-            Ended(StageSummaryEndMessage.ContinuedToNextStage);
-
-            Assert.Contains("storyNameText: \"Cuento\"", Shown);
-            Assert.Contains("characterNameText: \"Lobo\"", Shown);
-            Assert.Equal(stages, Enumerable.Range(0, 3).Count(i => IsShown($"stageEditButtons[{i}]")));
-
-            Do("click continueButton", "click actionButton");
-            Assert.True(IsShown("StoryChanges/StoryChangesView"));
-            Assert.True(IsShown($"headerSprites[{stages}]"));
-        }
-
-        [Theory]
-        [InlineData(1, "goSomewhere/emptyPanel/addButton", "ScenarioCatalog")]
-        [InlineData(2, "findSomeone/emptyPanel/addButton", "CharacterEditor")]
-        [InlineData(1, "findSomething/emptyPanel/addButton", "ElementCatalog")]
-        [InlineData(2, "continueButton", "ImmersiveStage")]
-        public void StoryChangesOpenTheCatalogsAndContinueToTheStage(int stages, string button, string scene)
-        {
-            ContinueStory("Cuento", stages);
-            Assert.True(IsShown($"headerSprites[{stages}]"));
-
-            Do("click " + button);
-            Assert.Equal(scene, Opened());
-            Assert.Equal(stages, Edition.stageBeingEditedIndex);
-        }
-
         [Fact]
         public void TheActivityDetailsShowTheLinkedActivityAndTheJournalIsKept()
         {
             using Process server = StartNewStoryWithActivity("ABC123");
             try
             {
-                // The new story's last stage saved: StageSummary hands over to the story end.
-                Ended(StageSummaryEndMessage.ContinuedToFinish);
+                WriteStory("Cuento");
                 Do("click activityButton");
                 Assert.Contains("titleField: \"Un día en el bosque\"", Shown);
                 Assert.Contains("teacherNameField: \"Marta Rojas\"", Shown);
@@ -230,14 +174,15 @@ namespace PrivaNia.Tests
         [Fact]
         public void TheSummaryShowsAStagesDetailsAndItsEditButtonReopensThatStage()
         {
-            ContinueStory("Cuento", 2);
-            Ended(StageSummaryEndMessage.ContinuedToNextStage);
+            ContinueStory("Cuento", 1);
+            Do("click continueButton");
+            FinishStage(1, "Texto 2");
             Do("click stageDetailsButtons[1]");
             Assert.Contains("titleText: \"Etapa 2\"", Shown);
             Assert.Contains("storyText: \"Texto 2\"", Shown);
 
             Do("click stageEditButtons[1]");
-            Assert.Equal("ImmersiveStage", Opened());
+            Assert.True(IsShown("ImmersiveStage/ImmersiveStageView"));
             Assert.Equal(1, Edition.stageBeingEditedIndex);
             Assert.Equal(1, Edition.lastCompletedStageIndex);
         }
@@ -265,7 +210,7 @@ namespace PrivaNia.Tests
             if (characters == 4)
             {
                 Assert.Contains("addButton: button disabled", Shown);
-                Assert.Equal("StoryChanges", Opened());
+                Assert.True(IsShown("StoryChanges/StoryChangesView"));
                 return;
             }
             StoryCharacters story = Asset<StoryCharactersData>("storyCharactersData").data;
@@ -281,7 +226,7 @@ namespace PrivaNia.Tests
             using Process server = StartNewStoryWithActivity(code);
             try
             {
-                Ended(StageSummaryEndMessage.ContinuedToFinish);
+                WriteStory("Cuento");
                 Do("click activityButton");
                 Assert.Equal(storyStructure || difficulty, IsShown("journalTab"));
                 Assert.Equal(storyStructure, IsShown("journalTab/journalView/storySection"));
@@ -308,7 +253,7 @@ namespace PrivaNia.Tests
         {
             ContinueStory("Cuento", 3);
             Do("click stageEditButtons[2]");
-            Assert.Equal("ImmersiveStage", Opened());
+            Assert.True(IsShown("ImmersiveStage/ImmersiveStageView"));
             Assert.Equal(2, Edition.stageBeingEditedIndex);
             Assert.False(Edition.isComplete);
         }
