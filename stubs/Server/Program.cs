@@ -38,14 +38,18 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using System.Text.Json.Serialization.Metadata;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
+using PrivaNia.Communication.Requests;
+using PrivaNia.Communication.Responses;
 
 namespace PrivaNia.Server
 {
@@ -56,6 +60,7 @@ namespace PrivaNia.Server
             IncludeFields = true,
             NumberHandling = JsonNumberHandling.AllowReadingFromString,
             Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
+            TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { FieldsOnly } },
         };
 
         private static Store store;
@@ -63,7 +68,7 @@ namespace PrivaNia.Server
         public static async Task Main(string[] args)
         {
             string seed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "activities.json"));
-            store = new Store(JsonSerializer.Deserialize<ActivitySeed>(seed, Json).activities);
+            store = new Store(JsonSerializer.Deserialize<GetActivitiesResponse>(seed, Json).activities);
 
             WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
             builder.Logging.ClearProviders();
@@ -138,6 +143,29 @@ namespace PrivaNia.Server
             Console.WriteLine("Listening on " + app.Urls.First());
             Console.Out.Flush();
             await app.WaitForShutdownAsync();
+        }
+
+        /// <summary>
+        /// The client's [Serializable] classes are written as JsonUtility writes them: public fields only, not
+        /// their properties (IDatabaseObject's Id and Name), the base class's fields (success, message) first.
+        /// Anonymous answers keep theirs.
+        /// </summary>
+        private static void FieldsOnly(JsonTypeInfo type)
+        {
+            if (type.Kind == JsonTypeInfoKind.Object && type.Type.IsDefined(typeof(SerializableAttribute), false))
+            {
+                foreach (JsonPropertyInfo property in type.Properties.ToList())
+                {
+                    if (property.AttributeProvider is PropertyInfo)
+                    {
+                        type.Properties.Remove(property);
+                    }
+                    else if (((FieldInfo)property.AttributeProvider).DeclaringType != type.Type)
+                    {
+                        property.Order = -1;
+                    }
+                }
+            }
         }
 
         private static Reply NotAllowed() => new Reply(405, new { success = false, message = "Method not allowed." });

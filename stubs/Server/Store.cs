@@ -1,100 +1,16 @@
-// Stand-in for the app's REST server: its database, kept in memory. Records, the JSON shapes the client's
-// [Serializable] model classes read (field names are the keys), and what each route does with them.
+// Stand-in for the app's REST server: its database, kept in memory. Answers are the client's own model and
+// response classes (field names are the keys); records only for what those classes don't hold.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
+using PrivaNia.Communication.Model;
+using PrivaNia.Communication.Requests;
+using PrivaNia.Communication.Responses;
 
 namespace PrivaNia.Server
 {
-    /// <summary>An activity as the seed file gives it and the client's Activity model reads it.</summary>
-    public class Activity
-    {
-        public int id;
-        public string title;
-        public int teacher_id;
-        public string code;
-        public string target;
-        public string mission;
-        public string before_start;
-        public string characters_definition;
-        public string remember;
-        public string teacher_name_label;
-        public string teacher_name;
-        public string due_date_label;
-        public string due_date;
-        public string target_label;
-        public string mission_label;
-        public string before_start_label;
-        public string characters_definition_label;
-        public string remember_label;
-        public int has_tasks;
-        public int has_indicators;
-        public string pdf_url;
-    }
-
-    public class ActivitySeed
-    {
-        public List<Activity> activities;
-    }
-
-    public class PhaseAsset
-    {
-        public int asset_id;
-        public float rotation;
-        public float scale;
-        public int horizontal_flip;
-        public int vertical_flip;
-        public float position_x;
-        public float position_y;
-        public float position_z;
-    }
-
-    public class PhaseCharacter
-    {
-        public int id;
-        public int story_character_id;
-        public int expression_id;
-        public float position_x;
-        public float position_y;
-        public float scale;
-        public float rotation;
-        public int horizontal_flip;
-        public int is_hidden;
-        public float left_hand_position_x;
-        public float left_hand_position_y;
-        public float left_hand_rotation;
-        public float right_hand_position_x;
-        public float right_hand_position_y;
-        public float right_hand_rotation;
-        public float left_foot_position_x;
-        public float left_foot_position_y;
-        public float left_foot_rotation;
-        public float right_foot_position_x;
-        public float right_foot_position_y;
-        public float right_foot_rotation;
-    }
-
-    /// <summary>The JSON body of POST /api/phases and POST /api/phases/{id} (the client's PhaseRequest).</summary>
-    public class PhaseRequest
-    {
-        public string _method;
-        public int story_id;
-        public int stage_id;
-        public int music_asset_id;
-        public int phase_status_id;
-        public int order;
-        public string text;
-        public string annotations;
-        public string key_words;
-        public float stage_position_x;
-        public int is_finished;
-        public int is_day;
-        public PhaseAsset[] assets;
-        public PhaseCharacter[] characters;
-    }
-
     public class User
     {
         public int Id;
@@ -135,14 +51,6 @@ namespace PrivaNia.Server
         public string ThumbFile, IconFile;
     }
 
-    public class StoryObjectiveRecord
-    {
-        public int Id;
-        public int StoryId;
-        public int ObjectiveId;
-        public string CreatedAt;
-    }
-
     /// <summary>What a route answers: the status code and the body to write as JSON.</summary>
     public record Reply(int Status, object Body);
 
@@ -174,7 +82,7 @@ namespace PrivaNia.Server
         private readonly List<PhaseRecord> phases = new List<PhaseRecord>();
         private readonly List<PhaseImageRecord> phaseImages = new List<PhaseImageRecord>();
         private readonly List<StoryCharacterRecord> characters = new List<StoryCharacterRecord>();
-        private readonly List<StoryObjectiveRecord> objectives = new List<StoryObjectiveRecord>();
+        private readonly List<StoryObjective> objectives = new List<StoryObjective>();
         private readonly Dictionary<int, List<int>> achievements = new Dictionary<int, List<int>>();
         private readonly Dictionary<string, (byte[] Data, string ContentType)> files =
             new Dictionary<string, (byte[], string)>();
@@ -236,11 +144,11 @@ namespace PrivaNia.Server
             }
             var user = new User { Id = NextId("users"), Name = name, Code = code, NameCode = name + "-" + code.ToString("D4") };
             users.Add(user);
-            return Ok(new
+            return Ok(new UserRegisterResponse
             {
                 success = true,
                 message = "User registered.",
-                register = new
+                register = new Register
                 {
                     access_token = NewToken(user),
                     name = user.Name,
@@ -260,19 +168,19 @@ namespace PrivaNia.Server
             {
                 return Fail(402, "The credential is not valid.");
             }
-            return Ok(new { success = true, message = "Logged in.", login = new { token = NewToken(user), name = user.Name } });
+            return Ok(new UserLoginResponse { success = true, message = "Logged in.", login = new Login { token = NewToken(user), name = user.Name } });
         }
 
         #endregion
 
         #region Activities
 
-        public Reply GetActivities() => Ok(new { success = true, message = (string)null, activities });
+        public Reply GetActivities() => Ok(new GetActivitiesResponse { success = true, activities = activities });
 
         public Reply GetActivity(int id)
         {
             Activity activity = activities.FirstOrDefault(a => a.id == id);
-            return activity == null ? Fail(404, "Activity not found.") : Ok(new { success = true, message = (string)null, activity });
+            return activity == null ? Fail(404, "Activity not found.") : Ok(new GetActivityResponse { success = true, activity = activity });
         }
 
         /// <summary>Activities whose code contains the text (any case), an exact match first; 406 when none does.</summary>
@@ -288,7 +196,7 @@ namespace PrivaNia.Server
             {
                 return Fail(406, "No activity has the code '" + filterText + "'.");
             }
-            return Ok(new { success = true, message = (string)null, activities = found });
+            return Ok(new GetActivitiesResponse { success = true, activities = found });
         }
 
         #endregion
@@ -303,34 +211,33 @@ namespace PrivaNia.Server
             return phase != null && OwnStory(user, phase.Data.story_id) != null ? phase : null;
         }
 
-        private object StoryJson(StoryRecord story, string fileBase)
+        private Story StoryJson(StoryRecord story, string fileBase)
         {
             User user = users.First(u => u.Id == story.UserId);
             List<PhaseRecord> storyPhases = phases.Where(p => p.Data.story_id == story.Id)
                 .OrderBy(p => p.Data.order).ThenBy(p => p.Id).ToList();
             PhaseImageRecord thumbnail = storyPhases.Where(p => p.Data.order == 0)
                 .SelectMany(p => phaseImages.Where(i => i.PhaseId == p.Id)).FirstOrDefault();
-            return new
+            return new Story
             {
                 id = story.Id,
                 thumbnail_url = thumbnail == null ? null : Url(fileBase, thumbnail.FileName),
                 name = story.Name,
-                student = new { id = user.Id, name = user.Name, name_code = user.NameCode },
+                student = new Student { id = user.Id, name = user.Name, name_code = user.NameCode },
                 activity = activities.FirstOrDefault(a => a.id == story.ActivityId) ?? new Activity(),
                 story_phase = storyPhases.Select(p => PhaseJson(p, fileBase)).ToList(),
                 story_characters = characters.Where(c => c.StoryId == story.Id).Select(c => CharacterJson(c, fileBase)).ToList(),
-                story_objectives = objectives.Where(o => o.StoryId == story.Id)
-                    .Select(o => new { id = o.Id, objective_id = o.ObjectiveId, story_id = o.StoryId, created_at = o.CreatedAt }).ToList(),
+                story_objectives = objectives.Where(o => o.story_id == story.Id).ToList(),
             };
         }
 
         public Reply GetStories(User user, string fileBase) =>
-            Ok(new { success = true, message = (string)null, stories = stories.Where(s => s.UserId == user.Id).Select(s => StoryJson(s, fileBase)).ToList() });
+            Ok(new GetStoriesResponse { success = true, stories = stories.Where(s => s.UserId == user.Id).Select(s => StoryJson(s, fileBase)).ToList() });
 
         public Reply GetStory(User user, int id, string fileBase)
         {
             StoryRecord story = OwnStory(user, id);
-            return story == null ? Fail(404, "Story not found.") : Ok(new { success = true, message = (string)null, story = StoryJson(story, fileBase) });
+            return story == null ? Fail(404, "Story not found.") : Ok(new GetStoryResponse { success = true, story = StoryJson(story, fileBase) });
         }
 
         public Reply PostStory(User user, Body body, string fileBase)
@@ -347,7 +254,7 @@ namespace PrivaNia.Server
             }
             var story = new StoryRecord { Id = NextId("stories"), UserId = user.Id, Name = name, ActivityId = Math.Max(activityId, 0) };
             stories.Add(story);
-            return Ok(new { success = true, message = "Story created.", story = StoryJson(story, fileBase) }, 201);
+            return Ok(new PostStoryResponse { success = true, message = "Story created.", story = StoryJson(story, fileBase) }, 201);
         }
 
         public Reply PutStory(User user, int id, Body body, string fileBase)
@@ -361,7 +268,7 @@ namespace PrivaNia.Server
             {
                 story.Name = body.Get("name");
             }
-            return Ok(new { success = true, message = "Story updated.", story = StoryJson(story, fileBase) });
+            return Ok(new PostStoryResponse { success = true, message = "Story updated.", story = StoryJson(story, fileBase) });
         }
 
         /// <summary>Removes the story with its phases, their images, its characters and its objectives.</summary>
@@ -385,7 +292,7 @@ namespace PrivaNia.Server
             {
                 RemoveCharacter(character);
             }
-            objectives.RemoveAll(o => o.StoryId == id);
+            objectives.RemoveAll(o => o.story_id == id);
             stories.Remove(story);
             return Ok(new { success = true, message = "Story deleted." });
         }
@@ -394,24 +301,24 @@ namespace PrivaNia.Server
 
         #region Phases
 
-        private object PhaseJson(PhaseRecord phase, string fileBase)
+        private Phase PhaseJson(PhaseRecord phase, string fileBase)
         {
             PhaseRequest d = phase.Data;
-            return new
+            return new Phase
             {
                 id = phase.Id,
-                d.story_id,
-                d.music_asset_id,
-                d.phase_status_id,
-                d.order,
-                d.text,
-                d.annotations,
-                d.key_words,
-                d.stage_position_x,
-                d.is_finished,
-                d.is_day,
-                stage = new { id = d.stage_id, name = (string)null, file_url = (string)null, thumb_url = (string)null, stage_type = new { name = (string)null, id = 0 } },
-                images = phaseImages.Where(i => i.PhaseId == phase.Id).Select(i => new { id = i.Id, file_url = Url(fileBase, i.FileName) }).ToList(),
+                story_id = d.story_id,
+                music_asset_id = d.music_asset_id,
+                phase_status_id = d.phase_status_id,
+                order = d.order,
+                text = d.text,
+                annotations = d.annotations,
+                key_words = d.key_words,
+                stage_position_x = d.stage_position_x,
+                is_finished = d.is_finished,
+                is_day = d.is_day,
+                stage = new Stage { id = d.stage_id, stage_type = new StageType() },
+                images = phaseImages.Where(i => i.PhaseId == phase.Id).Select(i => new PhaseImage { id = i.Id, file_url = Url(fileBase, i.FileName) }).ToArray(),
                 assets = d.assets ?? new PhaseAsset[0],
                 characters = d.characters ?? new PhaseCharacter[0],
             };
@@ -420,7 +327,7 @@ namespace PrivaNia.Server
         public Reply GetPhase(User user, int id, string fileBase)
         {
             PhaseRecord phase = OwnPhase(user, id);
-            return phase == null ? Fail(404, "Phase not found.") : Ok(new { success = true, message = (string)null, phase = PhaseJson(phase, fileBase) });
+            return phase == null ? Fail(404, "Phase not found.") : Ok(new GetPhaseResponse { success = true, phase = PhaseJson(phase, fileBase) });
         }
 
         /// <summary>Creates (id 0) or replaces a phase from the request; a phase character without an id gets one.</summary>
@@ -452,7 +359,7 @@ namespace PrivaNia.Server
             {
                 phases.Add(phase);
             }
-            return Ok(new { success = true, message = id == 0 ? "Phase created." : "Phase updated.", phase = PhaseJson(phase, fileBase) }, id == 0 ? 201 : 200);
+            return Ok(new PhaseResponse { success = true, message = id == 0 ? "Phase created." : "Phase updated.", phase = PhaseJson(phase, fileBase) }, id == 0 ? 201 : 200);
         }
 
         #endregion
@@ -472,7 +379,7 @@ namespace PrivaNia.Server
             }
             var image = new PhaseImageRecord { Id = NextId("phase_images"), PhaseId = phase.Id, FileName = SaveFile(file) };
             phaseImages.Add(image);
-            return Ok(new { success = true, message = "Phase image created.", phase_image = new { id = image.Id, file_url = Url(fileBase, image.FileName) } }, 201);
+            return Ok(new PostPhaseImageResponse { success = true, message = "Phase image created.", phase_image = new PhaseImage { id = image.Id, file_url = Url(fileBase, image.FileName) } }, 201);
         }
 
         /// <summary>Moves the image to the phase sent and replaces its file with the one sent, if any.</summary>
@@ -496,16 +403,16 @@ namespace PrivaNia.Server
                 files.Remove(image.FileName);
                 image.FileName = SaveFile(file);
             }
-            return Ok(new { success = true, message = "Phase image updated.", asset = new { id = image.Id, file_url = Url(fileBase, image.FileName) } });
+            return Ok(new PutPhaseImageResponse { success = true, message = "Phase image updated.", asset = new PhaseImage { id = image.Id, file_url = Url(fileBase, image.FileName) } });
         }
 
         #endregion
 
         #region Story characters
 
-        private static object Part(int? id) => new { id = id ?? 0, name = (string)null, thumb_url = (string)null, file_url = (string)null };
+        private static CharacterBodyPart Part(int? id) => new CharacterBodyPart { id = id ?? 0 };
 
-        private object CharacterJson(StoryCharacterRecord c, string fileBase) => new
+        private StoryCharacter CharacterJson(StoryCharacterRecord c, string fileBase) => new StoryCharacter
         {
             id = c.Id,
             name = c.Name,
@@ -518,7 +425,7 @@ namespace PrivaNia.Server
             skin_color = c.SkinColor,
             hair_color = c.HairColor,
             slot_index = c.SlotIndex.ToString(CultureInfo.InvariantCulture),
-            asset = new { id = c.AssetId ?? 0, name = (string)null, file_url = (string)null, asset_type = new { id = 0, name = (string)null } },
+            asset = new Asset { id = c.AssetId ?? 0, asset_type = new AssetType() },
             character_contexture_id = c.ContextureId,
             character_face = Part(c.FaceId),
             character_head = Part(c.HeadId),
@@ -526,10 +433,9 @@ namespace PrivaNia.Server
             character_expression = Part(c.ExpressionId),
         };
 
-        public Reply GetStoryCharacters(User user, string fileBase) => Ok(new
+        public Reply GetStoryCharacters(User user, string fileBase) => Ok(new GetStoryCharactersResponse
         {
             success = true,
-            message = (string)null,
             story_characters = characters.Where(c => OwnStory(user, c.StoryId) != null).Select(c => CharacterJson(c, fileBase)).ToList(),
         });
 
@@ -582,7 +488,7 @@ namespace PrivaNia.Server
             {
                 characters.Add(c);
             }
-            return Ok(new { success = true, message = id == 0 ? "Story character created." : "Story character updated.", story_character = CharacterJson(c, fileBase) }, id == 0 ? 201 : 200);
+            return Ok(new PostStoryCharacterResponse { success = true, message = id == 0 ? "Story character created." : "Story character updated.", story_character = CharacterJson(c, fileBase) }, id == 0 ? 201 : 200);
         }
 
         private void RemoveCharacter(StoryCharacterRecord character)
@@ -623,29 +529,28 @@ namespace PrivaNia.Server
             {
                 return Fail(422, "The objective id field is required.");
             }
-            var objective = new StoryObjectiveRecord
+            var objective = new StoryObjective
             {
-                Id = NextId("story_objectives"),
-                StoryId = story.Id,
-                ObjectiveId = objectiveId,
-                CreatedAt = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss'.000000Z'", CultureInfo.InvariantCulture),
+                id = NextId("story_objectives"),
+                story_id = story.Id,
+                objective_id = objectiveId,
+                created_at = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss'.000000Z'", CultureInfo.InvariantCulture),
             };
             objectives.Add(objective);
             return Ok(new
             {
                 success = true,
                 message = "Story objective created.",
-                story_objective = new { id = objective.Id, objective_id = objective.ObjectiveId, story_id = objective.StoryId, created_at = objective.CreatedAt },
-                archievement = new { id = objective.ObjectiveId, title = (string)null, description = (string)null },
+                story_objective = objective,
+                archievement = Achievement(objective.objective_id),
             }, 201);
         }
 
-        private static object Achievement(int id) => new { id, title = (string)null, description = (string)null };
+        private static StudentAchievement Achievement(int id) => new StudentAchievement { id = id };
 
-        public Reply GetStudentAchievements(User user) => Ok(new
+        public Reply GetStudentAchievements(User user) => Ok(new GetStudentAchievementsResponse
         {
             success = true,
-            message = (string)null,
             achievements = (achievements.TryGetValue(user.Id, out List<int> ids) ? ids : new List<int>()).Select(Achievement).ToList(),
         });
 
@@ -665,7 +570,7 @@ namespace PrivaNia.Server
             {
                 ids.Add(achievementId);
             }
-            return Ok(new { success = true, message = added ? "Achievement unlocked." : "Achievement already unlocked.", archievement = Achievement(achievementId) }, added ? 201 : 200);
+            return Ok(new PostStudentAchievementResponse { success = true, message = added ? "Achievement unlocked." : "Achievement already unlocked.", archievement = Achievement(achievementId) }, added ? 201 : 200);
         }
 
         #endregion
