@@ -26,9 +26,6 @@ namespace UnityEngine.AddressableAssets
         /// <summary>Set by the player: the asset data by name (given the name and the requested type).</summary>
         public static Func<string, Type, Object> AssetResolver { get; set; }
 
-        public string AssetGUID => m_AssetGUID;
-        public object RuntimeKey => m_AssetGUID;
-
         /// <summary>The handle of the current load; invalid before a load and after ReleaseAsset.</summary>
         public AsyncOperationHandle OperationHandle => new AsyncOperationHandle(operation);
 

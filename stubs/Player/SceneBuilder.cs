@@ -35,7 +35,7 @@ namespace PrivaNia.Player
 
         /// <summary>SceneManager's source: the action that builds the named scene, or null.</summary>
         public Action SceneSource(string sceneName) =>
-            data["scenes"]?[sceneName] is JArray roots ? () => BuildAll(roots, null) : (Action)null;
+            data["scenes"]?[sceneName] is JArray roots ? () => BuildAll(roots) : (Action)null;
 
         public Object[] LoadResources(string folder, Type type)
         {
@@ -84,10 +84,10 @@ namespace PrivaNia.Player
 
         // ---------------------------------------------------------------- objects
 
-        private void BuildAll(JArray specs, Transform parent)
+        private void BuildAll(JArray specs)
         {
             built = new List<GameObject>();
-            var made = specs.Select(s => BuildObject((JObject)s, parent)).ToList();
+            foreach (JToken spec in specs) BuildObject((JObject)spec, null);
             FillBuilt();
         }
 
@@ -148,14 +148,11 @@ namespace PrivaNia.Player
 
         private JToken Given(GameObject owner, Type declaring, FieldInfo field)
         {
-            for (GameObject o = owner; o != null; o = o.transform.parent?.gameObject)
+            // The object's own spec first, then the global fields.
+            if (owner != null && specsByObject.TryGetValue(owner, out JObject spec) && spec["fields"] is JObject local)
             {
-                if (specsByObject.TryGetValue(o, out JObject spec) && spec["fields"] is JObject local)
-                {
-                    JToken found = Lookup(local, declaring, field);
-                    if (found != null) return found;
-                }
-                break;
+                JToken found = Lookup(local, declaring, field);
+                if (found != null) return found;
             }
             return data["fields"] is JObject global ? Lookup(global, declaring, field) : null;
         }
@@ -219,7 +216,7 @@ namespace PrivaNia.Player
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (typeof(ScriptableObject).IsAssignableFrom(type)) return Asset(fieldName, type);
-            if (owner != null && depth < MaxDepth && !owner.isAsset || owner != null && owner.isAsset && depth < MaxDepth)
+            if (owner != null && depth < MaxDepth)
             {
                 if (type == typeof(GameObject)) return Child(owner, fieldName).gameObject;
                 if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(owner, fieldName);

@@ -43,9 +43,5 @@ namespace UnityEngine
 
         public void SetTrigger(string name) => triggers.Add(name);
 
-        public void ResetTrigger(string name) => triggers.Remove(name);
-
-        /// <summary>For a trigger parameter: whether it is set.</summary>
-        public bool GetBool(string name) => triggers.Contains(name);
     }
 }

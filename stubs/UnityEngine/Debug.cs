@@ -13,13 +13,11 @@ namespace UnityEngine
 
         public static void Log(object message) => Send(LogType.Log, message);
         public static void Log(object message, Object context) => Send(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Send(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Send(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Send(LogType.Warning, message);
         public static void LogWarningFormat(string format, params object[] args) => Send(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Send(LogType.Error, message);
         public static void LogError(object message, Object context) => Send(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Send(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Send(LogType.Exception, exception);
 
         /// <summary>Draws in the editor's scene view only, which has no stand-in.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input (Unity engine): keys, mouse buttons, the mouse position and scroll as the
+// Stand-in for UnityEngine.Input (Unity engine): keys, mouse buttons, the mouse position as the
 // player gives them, frame by frame (a key pressed now is down during the next frame, Time.frameCount).
 using System;
 using System.Collections.Generic;
@@ -10,8 +10,6 @@ namespace UnityEngine
     {
         /// <summary>The frame a key went down in and the first frame it is up again.</summary>
         private static readonly Dictionary<KeyCode, (int down, int up)> keys = new Dictionary<KeyCode, (int, int)>();
-        private static Vector2 scroll;
-        private static int scrollFrame = -1;
 
         /// <summary>The keys of Unity's default input buttons.</summary>
         private static readonly Dictionary<string, KeyCode[]> buttons = new Dictionary<string, KeyCode[]>
@@ -54,13 +52,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The player's input: the scroll wheel turns by delta (y: lines up) during the next frame.</summary>
-        public static void Scroll(Vector2 delta)
-        {
-            scroll = delta;
-            scrollFrame = Time.frameCount + 1;
-        }
-
         public static bool GetKey(KeyCode key) =>
             keys.TryGetValue(key, out var s) && s.down <= Time.frameCount && Time.frameCount < s.up;
 
@@ -68,17 +59,14 @@ namespace UnityEngine
 
         public static bool GetKeyUp(KeyCode key) => keys.TryGetValue(key, out var s) && s.up == Time.frameCount;
 
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-
-        public static Vector2 mouseScrollDelta => Time.frameCount == scrollFrame ? scroll : Vector2.zero;
+        /// <summary>The player has no scroll wheel.</summary>
+        public static Vector2 mouseScrollDelta => Vector2.zero;
 
         /// <summary>
         /// Unity's default axes, unsmoothed: "Horizontal" (arrows left/right, A/D), "Vertical"
-        /// (arrows up/down, W/S) give -1, 0 or 1; "Mouse ScrollWheel" is the scroll times 0.1.
+        /// (arrows up/down, W/S) give -1, 0 or 1; "Mouse ScrollWheel" is the scroll times 0.1 (none: the player has no wheel).
         /// </summary>
         public static float GetAxis(string axisName)
         {
@@ -99,10 +87,6 @@ namespace UnityEngine
 
         /// <summary>"Submit" (Return, keypad Enter, Space) and "Cancel" (Escape), as Unity's defaults.</summary>
         public static bool GetButtonDown(string buttonName) => ButtonKeys(buttonName).Any(GetKeyDown);
-
-        public static bool GetButton(string buttonName) => ButtonKeys(buttonName).Any(GetKey);
-
-        public static bool GetButtonUp(string buttonName) => ButtonKeys(buttonName).Any(GetKeyUp);
 
         private static KeyCode[] ButtonKeys(string buttonName) =>
             buttons.TryGetValue(buttonName, out KeyCode[] k) ? k : throw new ArgumentException("Input Button " + buttonName + " is not setup.");

@@ -37,12 +37,6 @@ namespace UnityEngine
             return target;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
-            FillNulls(objectToOverwrite, 0);
-        }
-
         /// <summary>As Unity reads them, nested [Serializable] objects and lists are never null.</summary>
         private static void FillNulls(object target, int depth)
         {

@@ -70,13 +70,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The colour set under that name, or clear when none was.</summary>
-        public Color GetColor(string name)
-        {
-            int i = m_ColorNames.IndexOf(name);
-            return i < 0 ? default : m_Colors[i];
-        }
-
         public void SetTexture(string name, Texture value)
         {
             int i = m_TextureNames.IndexOf(name);

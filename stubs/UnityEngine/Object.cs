@@ -21,8 +21,6 @@ namespace UnityEngine
             set => objectName = value;
         }
 
-        public int GetInstanceID() => instanceId;
-
         public override string ToString() => $"{name} ({GetType().Name})";
 
         private static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -93,6 +91,4 @@ namespace UnityEngine
         internal virtual void OnDestroyedByEngine() { }
     }
 
-    [Flags]
-    public enum HideFlags { None = 0 }
 }

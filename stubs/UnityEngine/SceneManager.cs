@@ -57,15 +57,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { this.handle = handle; }
 
         public string name => SceneManager.NameOf(handle);
-        public bool isLoaded => SceneManager.IsLoaded(handle);
         public bool IsValid() => SceneManager.NameOf(handle) != null;
-        public int handleValue => handle;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = handle;
-            return Engine.LiveObjects().Where(o => o.sceneHandle == h && o.transform.parent == null && !o.isAsset).ToArray();
-        }
 
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
@@ -88,10 +80,7 @@ namespace UnityEngine.SceneManagement
         internal static int ActiveHandle { get; private set; }
 
         internal static string NameOf(int handle) => loaded.TryGetValue(handle, out string n) ? n : null;
-        internal static bool IsLoaded(int handle) => loaded.ContainsKey(handle);
 
-        public static int sceneCount => loaded.Count - 1;
-        public static Scene GetActiveScene() => new Scene(ActiveHandle);
         public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(p => p.Value == name && p.Key != Engine.DontDestroyScene).Key);
 
         /// <summary>Forgets every scene and object: a new run of the program (used between tests).</summary>

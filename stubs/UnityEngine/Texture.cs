@@ -56,8 +56,6 @@ namespace UnityEngine
             m_Pixels = new Color32[Math.Max(0, width) * Math.Max(0, height)];
         }
 
-        public Color32[] GetPixels32() => (Color32[])m_Pixels.Clone();
-
         public void SetPixels32(Color32[] colors) => Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
 
         /// <summary>Uploads the pixels to the graphics card in Unity; the pixels here are already the texture.</summary>

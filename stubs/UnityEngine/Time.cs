@@ -7,7 +7,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime => deltaTime;
-        public static float unscaledTime => time;
         public static float realtimeSinceStartup => time;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;

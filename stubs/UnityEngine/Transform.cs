@@ -78,7 +78,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion localRotation { get => localRot; set => localRot = value; }
         public Vector3 localScale { get => localScl; set => localScl = value; }
-        public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
 
         public Vector3 lossyScale => parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
 
@@ -110,7 +109,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void SetPositionAndRotation(Vector3 p, Quaternion r)
         {
@@ -180,26 +178,6 @@ namespace UnityEngine
                 Vector2 size = new Vector2(parentSize.x * (anchorMax.x - anchorMin.x) + sizeDelta.x,
                     parentSize.y * (anchorMax.y - anchorMin.y) + sizeDelta.y);
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
-            }
-        }
-
-        private Vector2 AnchorReference
-        {
-            get
-            {
-                Rect p = ParentRect;
-                return new Vector2(p.xMin + p.width * Mathf.Lerp(anchorMin.x, anchorMax.x, pivot.x),
-                    p.yMin + p.height * Mathf.Lerp(anchorMin.y, anchorMax.y, pivot.y));
-            }
-        }
-
-        public Vector2 anchoredPosition
-        {
-            get => (Vector2)localPosition - AnchorReference;
-            set
-            {
-                Vector2 p = value + AnchorReference;
-                localPosition = new Vector3(p.x, p.y, localPosition.z);
             }
         }
 

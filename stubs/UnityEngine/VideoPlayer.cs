@@ -34,12 +34,6 @@ namespace UnityEngine.Video
             set => m_Url = value;
         }
 
-        public bool isLooping
-        {
-            get => m_Looping;
-            set => m_Looping = value;
-        }
-
         /// <summary>
         /// The video's length in seconds. The player's part: the length of a URL video whose file
         /// is not a readable local MP4 (a remote one) is what is set here; 0 means not known, and

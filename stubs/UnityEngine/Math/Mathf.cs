@@ -6,9 +6,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = MathF.PI;
-        public const float Infinity = float.PositiveInfinity;
         public const float NegativeInfinity = float.NegativeInfinity;
-        public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
         public static readonly float Epsilon = float.Epsilon;
 
@@ -95,27 +93,10 @@ namespace UnityEngine
             return to * t + from * (1f - t);
         }
 
-        /// <summary>True when a and b differ by less than a small, magnitude-relative tolerance.</summary>
-        public static bool Approximately(float a, float b)
-        {
-            return Abs(b - a) < Max(0.000001f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        }
-
         /// <summary>Wraps t into 0..length.</summary>
         public static float Repeat(float t, float length)
         {
             return Clamp(t - Floor(t / length) * length, 0f, length);
-        }
-
-        /// <summary>Shortest difference from current to target, in degrees (-180..180).</summary>
-        public static float DeltaAngle(float current, float target)
-        {
-            float delta = Repeat(target - current, 360f);
-            if (delta > 180f)
-            {
-                delta -= 360f;
-            }
-            return delta;
         }
 
         public static float MoveTowards(float current, float target, float maxDelta)

@@ -5,12 +5,6 @@ namespace UnityEngine
     {
         private static System.Random generator = new System.Random();
 
-        /// <summary>Restarts the sequence from seed, so the same seed gives the same numbers.</summary>
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
-
         /// <summary>A float between minInclusive and maxInclusive.</summary>
         public static float Range(float minInclusive, float maxInclusive)
         {

@@ -38,9 +38,6 @@ namespace UnityEngine
 
         public static Rect zero => new Rect(0f, 0f, 0f, 0f);
 
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) =>
-            new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-
         public float x
         {
             get { return m_XMin; }
