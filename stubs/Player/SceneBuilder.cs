@@ -31,8 +31,6 @@ namespace PrivaNia.Player
             dataFolder = Path.Combine(assetsFolder, "Data");
         }
 
-        public IEnumerable<string> SceneNames => ((JObject)data["scenes"]).Properties().Select(p => p.Name);
-
         /// <summary>SceneManager's source: the action that builds the named scene, or null.</summary>
         public Action SceneSource(string sceneName) =>
             data["scenes"]?[sceneName] is JArray roots ? () => BuildAll(roots) : (Action)null;
