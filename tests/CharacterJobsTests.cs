@@ -92,6 +92,11 @@ namespace PrivaNia.Tests
             Assert.Contains("\"character_contexture_id\": 0", saved);
             Assert.Contains("\"asset\": {\n    \"id\": 1", saved);
             Assert.True(IsShown(Slot0 + "characterAddedOptionsPanel"));
+
+            // Editing the saved object: its items are loaded already, so the tabs answer before their group has started.
+            Do($"click {Slot0}characterAddedOptionsPanel/editCharacterButton", "click saveObjectButton", "click continueButton", "click actionButton");
+            Assert.DoesNotContain("exception", Shown);
+            Assert.True(IsShown("CharacterSheetsView"));
         }
 
         [Fact]

@@ -42,12 +42,13 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
-        public void AndroidVideoPlaybackTestPlaysTheChosenVideoInThePlayer()
+        public void AndroidVideoPlaybackTestPlaysTheChosenVideoInThePlayerOrFullScreen()
         {
             Player.Start("AndroidVideoPlaybackTest");
             Assert.Contains("videoPlayerController: video playing", Do("click b1Button"));
             Assert.EndsWith("/EXPORT_PLATAFORMA_B_1/HISTORIAS_PARA_ARMAR_ASISTENCIAS_T01C01_PLATAFORMA_B1.webm", Get<VideoPlayer>("videoPlayerController").url);
-            Do("toggle fullscreenToggle", "click a2Button");
+            Assert.Contains("fullScreenMovie: plays https://", Do("toggle fullscreenToggle", "click a2Button"));
+            Assert.Contains("/EXPORT_PLATAFORMA_A_2/HISTORIAS_PARA_ARMAR_ASISTENCIAS_T01C01_PLATAFORMA_A2.mp4 on #000000, Full controls", Shown);
             Assert.EndsWith("B1.webm", Get<VideoPlayer>("videoPlayerController").url);
         }
 

@@ -44,7 +44,7 @@ namespace PrivaNia {
         }
 
         /// <summary>
-        /// Colors must be set before this runs; the group assigns it in Start. Extra icons beyond
+        /// Colors must be set before this runs; the group assigns it in Awake. Extra icons beyond
         /// the colour array keep their current colour.
         /// </summary>
         public void SetSelected(bool isSelected) {

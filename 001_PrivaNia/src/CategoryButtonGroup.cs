@@ -18,6 +18,9 @@ namespace PrivaNia {
         public event Action<int> OnSelectionChanged;
         private void Awake() {
             categoryButtons = GetComponentsInChildren<CategoryButton>();
+            for (int i = 0; i < categoryButtons.Length; i++) {
+                categoryButtons[i].Colors = buttonColors;
+            }
         }
 
         /// <summary>
@@ -26,7 +29,6 @@ namespace PrivaNia {
         /// </summary>
         private void Start() {
             for (int i = 0; i < categoryButtons.Length; i++) {
-                categoryButtons[i].Colors = buttonColors;
                 categoryButtons[i].OnSelected += OnChangeSelection;
                 categoryButtons[i].SetSelected(categoryButtons[i] == selectedButton);
             }

@@ -286,6 +286,9 @@ namespace PrivaNia.Player
         public string Output()
         {
             var text = new StringBuilder(Screen());
+            // A full-screen movie plays over the whole screen until it ends; it is shown once.
+            if (Handheld.FullScreenMovie != null) text.AppendLine("Handheld").AppendLine("  fullScreenMovie: plays " + Handheld.FullScreenMovie);
+            Handheld.FullScreenMovie = null;
             foreach (string line in log) text.Append("log: ").AppendLine(line);
             log.Clear();
             return text.ToString();

@@ -257,6 +257,8 @@ namespace PrivaNia.UI
                 Debug.LogWarning("The video URL is null or empty.", gameObject);
                 return;
             }
+
+            Handheld.PlayFullScreenMovie(videoUrl, handheldBackgroundColor, FullScreenMovieControlMode.Full);
         }
     }
 }
