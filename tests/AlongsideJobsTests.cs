@@ -4,6 +4,7 @@ using PrivaNia.Achievements;
 using PrivaNia.Communication.Requests;
 using PrivaNia.DataHandling;
 using UnityEngine;
+using UnityEngine.Video;
 using UnityEngine.Audio;
 using Xunit;
 
@@ -86,8 +87,23 @@ namespace PrivaNia.Tests
             Player.Click(Player.Find("buttonSfx#2"));
             Player.RunFrames(1);
             Assert.Contains("Audio Source Locutions: plays Help4.audio", Player.Output());
+            // A tutorial video's thumbnail plays that video here; it runs to its end (3 s) while the screen settles.
+            Assert.Contains("videoTimeSlider: slider 2.97", Do("click videoThumbnails[2]/button"));
+            Assert.Equal(Application.streamingAssetsPath + "/Standalone/blank.mp4", Player.Find("videoPlayerController").GetComponent<VideoPlayer>().url);
             Do("click HelpView/returnButton");
             Assert.True(IsShown("ImmersiveStage/ImmersiveStageView"));
+        }
+
+        [Fact]
+        public void AMinuteIdleOnTheSecondStageGivesItsOwnHintThatJoinsItsTab()
+        {
+            SavedStoryOnSecondStage();
+            Do("click nextButton", "click nextButton", "click nextButton");
+            Assert.Contains("titleText: \"¿Qué pasa ahora?\"", Do("wait 60"));
+
+            Do("click helpButton");
+            Assert.Contains("tab2: toggle on", Shown);
+            Assert.Contains("\"¿Qué pasa ahora?\"", Shown);
         }
 
         [Fact]
@@ -154,7 +170,7 @@ namespace PrivaNia.Tests
         {
             SavedStoryOnSecondStage();
             Assert.Contains("Current Ambient: plays aventura", Do("wait 2"));
-            Do("click audioButton");
+            Do("click AudioControls/audioButton");
             Assert.Equal("clickSFX", GameObject.Find("Audio Source UI").GetComponent<AudioSource>().lastOneShotClip.name);
 
             Do("click cancelButton", "toggle rightButton", "click achievementsButton");

@@ -451,7 +451,7 @@ namespace PrivaNia.Player
             return Placeholder(name, type);
         }
 
-        /// <summary>Blank art and sound: a white 100×100 sprite or texture (a render target too), a second of silence, an empty object.</summary>
+        /// <summary>Blank art and sound: a white 100×100 sprite or texture (a render target too), a second of silence, an empty object; a text asset is Data/&lt;name&gt;.txt.</summary>
         private Object Placeholder(string name, Type type)
         {
             string key = type.Name + ":" + name;
@@ -473,6 +473,11 @@ namespace PrivaNia.Player
             else if (type == typeof(AudioClip))
             {
                 made = AudioClip.Create(name, 44100, 1, 44100, false);
+            }
+            else if (type == typeof(TextAsset))
+            {
+                string file = Path.Combine(dataFolder, name + ".txt");
+                made = new TextAsset(File.Exists(file) ? File.ReadAllText(file) : "");
             }
             else if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
             {
