@@ -4,8 +4,8 @@ using PrivaNia.Achievements;
 using PrivaNia.Communication.Requests;
 using PrivaNia.DataHandling;
 using UnityEngine;
-using UnityEngine.Video;
 using UnityEngine.Audio;
+using UnityEngine.Video;
 using Xunit;
 
 namespace PrivaNia.Tests

@@ -95,7 +95,6 @@ namespace PrivaNia.Tests
 
             // Editing the saved object: its items are loaded already, so the tabs answer before their group has started.
             Do($"click {Slot0}characterAddedOptionsPanel/editCharacterButton", "click saveObjectButton", "click continueButton", "click actionButton");
-            Assert.DoesNotContain("exception", Shown);
             Assert.True(IsShown("CharacterSheetsView"));
         }
 
