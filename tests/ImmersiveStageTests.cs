@@ -25,10 +25,11 @@ namespace PrivaNia.Tests
         private string StoryFolder => Path.Combine(DataFolder, "Ana-0000", "story_1");
 
         /// <summary>
-        /// A story saved earlier by the app's own saver: Lobo (slot 0, at x -3) and Oveja (slot 1, at x -6), and a first
-        /// stage in the forest with a ball at (3, -2), the first track and its text.
+        /// A story saved earlier by the app's own saver: Lobo (slot 0, at x -3) and Oveja (slot 1, at x -6; an object
+        /// character drawn by its 8×4 image when asked), and a first stage in the forest with a ball at (3, -2), the
+        /// first track and its text.
         /// </summary>
-        private void SaveStory()
+        private void SaveStory(bool objectOveja = false)
         {
             IStorySaver saver = DataSavingUtility.CreateStorySaverForPlatform();
             byte[] png = new Texture2D(8, 4).EncodeToPNG();
@@ -39,7 +40,8 @@ namespace PrivaNia.Tests
             {
                 var request = new StoryCharacterRequest
                 {
-                    name = slot == 0 ? "Lobo" : "Oveja", slot_index = slot, character_contexture_id = 1, character_head_id = 1,
+                    name = slot == 0 ? "Lobo" : "Oveja", slot_index = slot, character_contexture_id = slot == 1 && objectOveja ? 0 : 1,
+                    asset_id = slot == 1 && objectOveja ? 1 : -1, character_head_id = 1,
                     character_face_id = 1, character_body_id = 1, character_expression_id = 0, thumb = png, icon = png,
                     thumb_file_name = $"t{slot}.png", icon_file_name = $"i{slot}.png"
                 };
@@ -65,9 +67,9 @@ namespace PrivaNia.Tests
             return Shown;
         }
 
-        private string SaveStoryAndOpenStage()
+        private string SaveStoryAndOpenStage(bool objectOveja = false)
         {
-            SaveStory();
+            SaveStory(objectOveja);
             Do("click startButton", "click actionButton", "click backButton");
             return OpenStage();
         }
@@ -151,6 +153,14 @@ namespace PrivaNia.Tests
             Do("press bosque(Clone)", "release");
             Assert.DoesNotContain("selectionOutline", Shown);
             Assert.Contains("finishButton: button\n", Shown.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void AnObjectCharacterIsPickedWithinItsOwnImage()
+        {
+            SaveStoryAndOpenStage(objectOveja: true);
+            Transform oveja = Piece("charactersContainer/object(Clone)");
+            Near(new Vector3(0.08f, 0.04f, 0), oveja.GetComponent<BoxCollider2D>().bounds.size);
         }
 
         [Fact]

@@ -169,6 +169,16 @@ namespace PrivaNia.Tests
             Assert.True(IsShown("StoryPublish/StoryPublishView"));
         }
 
+        [Fact]
+        public void TheExportToolsCharacterIsPickedWithinItsOwnSprite()
+        {
+            ContinueStory("Cuento", 3, "Lobo");
+            Do("click continueButton", "click downloadContentButton", "click downloadCharactersButton");
+            var lobo = Player.Find("characterSpawnPoints[0]/character(Clone)").GetComponent<PrivaNia.ImmersiveStage.SpriteTransformer>();
+            float spriteWidth = lobo.GetTopRightVertexWorldPos().x - lobo.GetTopLeftVertexWorldPos().x;
+            Assert.Equal(spriteWidth, lobo.GetComponent<BoxCollider2D>().bounds.size.x, 2);
+        }
+
         // ---------------------------------------------------------------- the rules they rest on
 
         [Fact]

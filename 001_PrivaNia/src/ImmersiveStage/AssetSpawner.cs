@@ -76,9 +76,8 @@ namespace PrivaNia.ImmersiveStage
         /// </summary>
         private Bounds GetCharacterBounds(SpriteTransformer spriteTransformer)
         {
-            // A default Bounds is centred on the origin, so Encapsulate always keeps the origin
-            // inside the box as well as the four corners.
-            Bounds spriteBounds = new();
+            // The box starts as a point at the sprite's centre, so only the four corners widen it.
+            Bounds spriteBounds = new(spriteTransformer.GetCenterWorldPos(), Vector3.zero);
             Vector3 v1 = spriteTransformer.GetTopLeftVertexWorldPos();
             Vector3 v2 = spriteTransformer.GetBottomLeftVertexWorldPos();
             Vector3 v3 = spriteTransformer.GetTopRightVertexWorldPos();
@@ -131,12 +130,11 @@ namespace PrivaNia.ImmersiveStage
             SpriteRenderer characterSpriteRenderer = asset.GetComponentInChildren<SpriteRenderer>(true);
             asset.SetActive(true);
 
-            // The collider is sized from the sprite the prefab already holds, before the new
-            // sprite is assigned on the next line, so it keeps the prefab sprite's size.
-            collider.size = characterSpriteRenderer.bounds.size;
             // A null assetData or one of another type fails here, because the cast to StageElement
             // gives null.
             characterSpriteRenderer.sprite = assetData is CharacterData ? (assetData as CharacterData).fullBodySprite : (assetData as StageElement).contentObject.content.fullSprite;
+            // The collider is sized from the sprite just assigned, not the prefab's placeholder.
+            collider.size = characterSpriteRenderer.bounds.size;
         }
 
         /// <summary>
