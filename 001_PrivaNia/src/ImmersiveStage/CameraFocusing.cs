@@ -25,10 +25,9 @@ namespace PrivaNia.ImmersiveStage
             }
 
             transform.position = targetPosition;
-            onFinish?.Invoke();
-            // Cleared after onFinish, so a focus started from the callback has its handle cleared
-            // here and can no longer be stopped.
+            // Cleared before onFinish, so a focus started from the callback keeps its handle.
             focusing = null;
+            onFinish?.Invoke();
         }
 
         private void StopFocusing()

@@ -180,14 +180,14 @@ namespace PrivaNia.ImmersiveStage {
             SingletonMonoBehaviour<StoryEventsManager>.Instance.AchievementManager.GetProperty("30Words").Value = CountStoryWords(text);
             SingletonMonoBehaviour<StoryEventsManager>.Instance.AchievementManager.GetProperty("15Words2").Value = CountStoryWords(text);
 
-            bool containsWord;
+            bool containsWord = false;
 
             // Multi-word names use substring matching; single words must match a whole token so
-            // partial words do not count.
-            if (loadedScenario.ObjectName.Contains(" ")) {
+            // partial words do not count. With no story edition there is no scenario to name.
+            if (loadedScenario != null && loadedScenario.ObjectName.Contains(" ")) {
                 containsWord = ContainsPhrase(text, loadedScenario.ObjectName);
             }
-            else {
+            else if (loadedScenario != null) {
                 containsWord = ContainsWord(text, loadedScenario.ObjectName);
             }
 
@@ -279,7 +279,7 @@ namespace PrivaNia.ImmersiveStage {
             targetWord = targetWord.ToLower();
 
             // Splitting on Spanish opening marks too lets "¡Luna!" match "luna".
-            char[] delimiters = { ' ', ',', '.', ';', '-', '"', '\'', '!', '?', ')', '/', '\\', '¿', '¡', '(' };
+            char[] delimiters = { ' ', ',', '.', ';', '-', '"', '\'', '!', '?', ')', '/', '\\', '¿', '¡', '(', '\n', '\r', '\t' };
 
             string[] words = text.Split(delimiters, System.StringSplitOptions.RemoveEmptyEntries);
 

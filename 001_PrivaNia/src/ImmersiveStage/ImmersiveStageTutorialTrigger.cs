@@ -81,8 +81,11 @@ namespace PrivaNia.ImmersiveStage
             }
             else
             {
-                // Reads storyEditionData without the null check done in Awake.
-                AudioSourceSFX.Instance.PlaySFXLocutionQueue(stageStartTexts[storyEditionData.data.stageBeingEditedIndex].audio);
+                // The stage's narration needs the same story edition data that Awake checks.
+                if (storyEditionData != null && storyEditionData.data != null)
+                {
+                    AudioSourceSFX.Instance.PlaySFXLocutionQueue(stageStartTexts[storyEditionData.data.stageBeingEditedIndex].audio);
+                }
                 ShowBigNotification();
                 bigNotificationState.Completed = true;
             }

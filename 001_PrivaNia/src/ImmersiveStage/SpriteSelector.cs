@@ -92,9 +92,8 @@ namespace PrivaNia.ImmersiveStage
 
 			Collider2D hit = Physics2D.OverlapPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition), hitLayers);
 
-			// An empty click deselects. The layer check compares a layer index with a LayerMask's
-			// converted value.
-			if (!hit || hit.gameObject.layer == UILayer)
+			// An empty click deselects, and so does a hit on a layer in the UI mask.
+			if (!hit || (UILayer & (1 << hit.gameObject.layer)) != 0)
 			{
 				DeselectCharacter();
 

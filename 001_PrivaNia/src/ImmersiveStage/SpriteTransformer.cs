@@ -91,7 +91,8 @@ namespace PrivaNia.ImmersiveStage
             // distance from middle to cursor position
             var cursorX = cursorWorldPos.x;
             var middleX = GetCenterWorldPos().x;
-            var scaleFactorX = transform.lossyScale.x;
+            // The flip's sign is left out here and put back at the end.
+            var scaleFactorX = Mathf.Abs(transform.lossyScale.x);
             var imageWidth = frameWidth * ppu / scaleFactorX;
 
             var cursorY = cursorWorldPos.y;
@@ -183,7 +184,7 @@ namespace PrivaNia.ImmersiveStage
 
         public void Rotate(float rotationValue)
         {
-            transform.Rotate(GetCenterWorldPos(), rotationValue);
+            transform.RotateAround(GetCenterWorldPos(), Vector3.forward, rotationValue);
         }
         
         public void ResetRotation()

@@ -26,14 +26,15 @@ namespace PrivaNia.ImmersiveStage
 
 		/// <summary>
 		/// Needs a target texture on the camera. Reading pixels from the active render texture
-		/// after Render gives the current frame. Each call allocates a new texture and replaces the
-		/// reference to the previous one.
+		/// after Render gives the current frame. Each call allocates a new texture and destroys the
+		/// previous one.
 		/// </summary>
 		public void Capture()
 		{
 			RenderTexture.active = captureCamera.targetTexture;
 			captureCamera.Render();
 
+			Destroy(outputTexture);
 			outputTexture = new Texture2D(captureCamera.targetTexture.width, captureCamera.targetTexture.height);
 			outputTexture.ReadPixels(new Rect(0, 0, captureCamera.targetTexture.width, captureCamera.targetTexture.height), 0, 0);
 			outputTexture.Apply();

@@ -9,6 +9,7 @@ namespace PrivaNia.ImmersiveStage.Tutorial
         /// Never written back, so Completed starts each session from the serialized value and
         /// changes last only while the app runs.
         /// </summary>
+        [SerializeField]
         private bool completed;
         [System.NonSerialized]
         public bool Completed;
