@@ -230,6 +230,18 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
+        public void AnAchievementUnlocksWithNobodyListening()
+        {
+            var manager = new AchievementManager();
+            var stage = new Property("stage", 0, ActivationCondition.ActiveIfEqualsTo, 1);
+            manager.AddProperty(stage);
+            manager.AddAchievement(new Achievement("star", new[] { stage }));
+
+            stage.Value = 1;
+            Assert.True(manager.GetAchievement("star").Unlocked);
+        }
+
+        [Fact]
         public void NamingTheScenarioCountsOnlyAsAWholeWord()
         {
             NewStoryOnStage();

@@ -114,7 +114,7 @@ namespace PrivaNia.Achievements
                     {
                         current.Unlock();
                         // The event fires before the achievement is added to the returned list.
-                        OnAchievementUnlocked(current.Name);
+                        OnAchievementUnlocked?.Invoke(current.Name);
                         unlockedAchievements.Add(current);
                     }
                 }
