@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -91,6 +92,15 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
+        public void ElementPreviewerMenuShowsTheLastItemForAHighlightPastTheEnd()
+        {
+            Player.Start("ElementPreviewerMenuTest");
+            var heads = new[] { "demoCabeza1", "demoCabeza2", "demoCabeza3" }.Select(name => (IMenuItemData)Player.Builder.Asset(name, null)).ToList();
+            Get<ElementPreviewerMenu>("previewElementMenu").LoadItems(heads, 3);
+            Assert.Contains("log: Text: Cabeza 3", Do("show"));
+        }
+
+        [Fact]
         public void ErrorDataTestOpensTheErrorScreenOverItAndCloses()
         {
             Player.Start("ErrorDataTest");
@@ -110,6 +120,18 @@ namespace PrivaNia.Tests
             Do("click nextButton");
             Assert.Contains("currentPageText: \"2\"", Shown);
             Assert.Contains("itemText: \"Cabeza 3\"", Shown);
+        }
+
+        [Fact]
+        public void ItemSelectorMenuTestShowsThePageAskedForWhileTheLastOneStillSlides()
+        {
+            Player.Start("ItemSelectorMenuTest");
+            Player.Click(Player.Find("nextButton"));
+            Get<ItemSelectorMenu>("itemSelectorMenu").MoveToPage(0);
+            Do("wait 1");
+            Assert.Contains("currentPageText: \"1\"", Shown);
+            Assert.Contains("itemText: \"Cabeza 1\"", Shown);
+            Assert.DoesNotContain("Cabeza 3", Shown);
         }
 
         [Fact]

@@ -335,9 +335,9 @@ namespace PrivaNia
 
         protected override void OnLoadItems(int highlightedIndex)
         {
-            // The upper clamp is the item count itself, not count minus one, so a highlighted
-            // index past the end is not brought into range. Negative values become 0.
-            currentPreviewIndex = Mathf.Clamp(highlightedIndex, 0, itemsData.Count);
+            // A highlighted index past the end becomes the last item's, and negative values
+            // become 0.
+            currentPreviewIndex = Mathf.Clamp(highlightedIndex, 0, itemsData.Count - 1);
             SetNavigationButtonActive(nextButton, Loop || currentPreviewIndex < itemsData.Count - 1);
             SetNavigationButtonActive(previousButton, Loop || currentPreviewIndex > 0);
 

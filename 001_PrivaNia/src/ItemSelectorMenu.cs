@@ -29,7 +29,7 @@ namespace PrivaNia
         private IEnumerator SettingCurrentlySelected(int dataIndex, System.Action onFinish)
         {
             // Making sure that the page on which the element being selected is, is displayed.
-            int pageIndex = Mathf.FloorToInt(Mathf.Lerp(0, totalPages - 1, (float)dataIndex / (pageItemsCount * (totalPages - 1))));
+            int pageIndex = Mathf.FloorToInt(Mathf.Lerp(0, totalPages - 1, (float)dataIndex / (pageItemsCount * Mathf.Max(totalPages - 1, 1))));
             MoveToPage(pageIndex);
 
             LayoutRebuilder.ForceRebuildLayoutImmediate(currentPageContainer);

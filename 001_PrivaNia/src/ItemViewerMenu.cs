@@ -214,6 +214,9 @@ namespace PrivaNia
 
             currentPageIndex = pageIndex;
             currentStartIndex = currentPageIndex * pageItemsCount;
+            // A slide still running is finished first, so the page loaded below is the one on
+            // screen and not the one sliding out.
+            StopDisplacing();
             pageIndicator.UpdateCurrentPage(currentPageIndex);
             LoadItemsInPage(currentPageItems);
             DetermineNavigationAvailability();
