@@ -217,6 +217,18 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
+        public void ReturningFromTheMusicCatalogAfterSeveralPreviewsBringsBackTheMusicBeforeThem()
+        {
+            Do("click startButton", "click actionButton", "click startNewStoryButton", "type nameInputField El bosque", "click continueButton",
+                "click actionButton", "click addCharacterButton#1", "click bodyTypeButtons[1]", "click saveHumanoidButton", "click continueButton",
+                "click actionButton", "type nameField Lobo", "click continueButton", "click selectScenarioButton", "click bigNotificationDismissButton");
+            Assert.Contains("Current Ambient: plays aventura", Shown);
+
+            Do("toggle leftButton", "click addMusicButton", "click track1", "click track0", "click returnButton");
+            Assert.Contains("Current Ambient: plays aventura", Shown);
+        }
+
+        [Fact]
         public void CharactersOnStageAreHiddenGivenAnExpressionAndRemoved()
         {
             SaveStoryAndOpenStage();

@@ -41,6 +41,9 @@ namespace PrivaNia.Presentation
 
         protected override void OnInitialize()
         {
+            // Recorded before the presenter starts any preview, so it is the scene's own ambient
+            // sound.
+            previousAmbient = AmbientSoundSceneManager.sceneInstance.GetCurrentAmbient();
             presenter = new MusicCatalogPresenter(this, new ContentRetriever<MusicItemData, MusicContentData>(musicItemsList), storyEditionData.data, stagesMusicData.data);
         }
 
@@ -99,9 +102,6 @@ namespace PrivaNia.Presentation
 
         public void PlayMusic(AudioClip audioClip)
         {
-            // This records whatever is playing, so after several previews it holds the last
-            // preview instead of the scene's original ambient sound.
-            previousAmbient = AmbientSoundSceneManager.sceneInstance.GetCurrentAmbient();
             AmbientSoundSceneManager.sceneInstance.PlayAmbientSound(audioClip);
         }
 
