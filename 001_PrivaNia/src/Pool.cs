@@ -73,9 +73,8 @@ namespace PrivaNia
                 else
                 {
                     objects.RemoveAt(0);
-                    // A new copy made here is left in whatever active state the prefab has, unlike
-                    // the branch below.
                     po = Create();
+                    po.gameObject.SetActive(true);
                 }
             }
             else

@@ -18,7 +18,7 @@ namespace PrivaNia {
             Renderer renderer = GetComponent<Renderer>();
             Image image = GetComponent<Image>();
             if (renderer != null) {
-                originalMaterial = renderer.material;
+                originalMaterial = renderer.sharedMaterial;
                 currentMaterial = renderer.material;
             }
             else if (image != null) {
@@ -76,6 +76,8 @@ namespace PrivaNia {
             }
             else if (image != null) {
                 image.material = originalMaterial;
+                // The copy made when caching is no longer used by anything.
+                Destroy(currentMaterial);
             }
 
             originalMaterial = null;

@@ -66,6 +66,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The material as it is, without copying it (this renderer's copy once material has made one).</summary>
+        public Material sharedMaterial => m_Material;
+
         /// <summary>The world box the renderer covers; a renderer with nothing to draw has none.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
