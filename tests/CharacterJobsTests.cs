@@ -129,6 +129,17 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
+        public void TheLastUnfinishedSheetKeepsDownloadOffWhenChosen()
+        {
+            OpenCharacterSlots();
+            AddHumanoid(0);
+            AddHumanoid(1);
+            Do("click continueButton", "click actionButton", "type nameField Lobo", "click characterSelectorButtons[1]");
+            Assert.Contains("downloadButton: button disabled", Shown);
+            Assert.Contains("continueButtonText: \"Continuar con próximo personaje\"", Shown);
+        }
+
+        [Fact]
         public void ASingleSheetGoesBackToTheViewThatOpenedIt()
         {
             IStorySaver saver = DataSavingUtility.CreateStorySaverForPlatform();

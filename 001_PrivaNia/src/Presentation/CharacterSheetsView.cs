@@ -145,11 +145,11 @@ namespace PrivaNia.Presentation
             // Every button finished means every character is ready.
             if (charactersNotFinished.Length == 0) return true;
 
-            // With exactly one unfinished button, the open sheet can still make the set ready if
-            // it is complete enough, which covers the case where the button has not caught up with
-            // the sheet yet. With two unfinished buttons the result is false, whatever the sheet
-            // holds.
-            if (charactersNotFinished.Length == 1 && characterSheet.IsSufficientlyComplete()) return true;
+            // With exactly one unfinished button, and that one the open sheet's, the open sheet can
+            // still make the set ready if it is complete enough, which covers the case where the
+            // button has not caught up with the sheet yet. With two unfinished buttons, or another
+            // character's, the result is false, whatever the sheet holds.
+            if (charactersNotFinished.Length == 1 && charactersNotFinished[0] == currentlySelectedCharacterButton && characterSheet.IsSufficientlyComplete()) return true;
 
             return false;
         }
@@ -318,7 +318,8 @@ namespace PrivaNia.Presentation
         public void SetCurrentCharacterSheetData(CharacterData characterData, int buttonIndex)
         {
             // Readiness is worked out before the new data replaces the sheet, so at this point the
-            // one-unfinished rule in AreAllCharactersReady checks the sheet that was open before.
+            // one-unfinished rule in AreAllCharactersReady checks the sheet that was open before,
+            // against that sheet's own button.
             bool hasAllCharactersReady = AreAllCharactersReady();
 
             currentlySelectedCharacterButton = characterSelectorButtons[buttonIndex];
