@@ -85,7 +85,8 @@ namespace PrivaNia.Presentation
                 lastHumanoidPartsChosenIds.Add((BodyPart)i, -1);
             }
 
-            addedCharacters = storyCharacters.addedCharacters;
+            // A copy, so the input keeps its characters until a save goes through.
+            addedCharacters = (CharacterData[])storyCharacters.addedCharacters.Clone();
             characterToAddIndex = storyCharacters.nextSlotToAddIndex;
 
             // A non-null character in the target slot means an existing character is being edited
@@ -291,6 +292,12 @@ namespace PrivaNia.Presentation
             // Single-sheet editing keeps the same slot for the next visit. Otherwise -1 means no
             // slot is preselected.
             int nextSlot = storyCharacters.isEditingSingleSheet ? characterToAddIndex : -1;
+
+            // An edited character is a shallow clone of the stored one, so the per-stage arrays
+            // written below are copied first and the stored character keeps its own.
+            addedCharacter.Positions = (Vector3?[])addedCharacter.Positions.Clone();
+            addedCharacter.Expressions = (CharacterExpression[])addedCharacter.Expressions.Clone();
+            addedCharacter.IsHidden = (bool[])addedCharacter.IsHidden.Clone();
 
             addedCharacter.slotIndex = characterToAddIndex;
             addedCharacter.wasAddedThroughStoryChanges = storyCharacters.isAddingThroughChanges;
@@ -576,7 +583,7 @@ namespace PrivaNia.Presentation
 
         private void OnSaveHumanoidCharacter(CharacterPreviews characterPreviews, CharacterEditorItemSetUp[] itemSetUps)
         {
-            CharacterData characterModified = isEditingPreviousCharacter ? addedCharacters[characterToAddIndex] : new CharacterData();
+            CharacterData characterModified = isEditingPreviousCharacter ? CharacterData.GetClone(addedCharacters[characterToAddIndex]) : new CharacterData();
 
             List<CharacterItemData> headItems = humanoidCategoriesData[HumanoidEditorCategory.Head],
                 faceItems = humanoidCategoriesData[HumanoidEditorCategory.Face], bodyItems = humanoidCategoriesData[HumanoidEditorCategory.Body], 
@@ -662,7 +669,7 @@ namespace PrivaNia.Presentation
 
         private void OnSaveObjectCharacter(CharacterPreviews characterPreviews)
         {
-            CharacterData characterModified = isEditingPreviousCharacter ? addedCharacters[characterToAddIndex] : new CharacterData();
+            CharacterData characterModified = isEditingPreviousCharacter ? CharacterData.GetClone(addedCharacters[characterToAddIndex]) : new CharacterData();
 
             ElementItemData objectDataChosen = availableObjects.Find((item) => item.id == objectCharacterPreviewed.id);
 
@@ -781,6 +788,7 @@ namespace PrivaNia.Presentation
                     }
                 }, () =>
                 {
+                    partsBeingRetrievedCount--;
                     view.ShowBodyPartsError();
                 });
             }

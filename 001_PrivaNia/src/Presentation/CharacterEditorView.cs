@@ -272,6 +272,8 @@ namespace PrivaNia.Presentation
             // Capture the object visible area using a capture Rect Transform configured in the Inspector
             spriteCapturer.CaptureSprite(objectCaptureRectTransform, objectCharacterPreviewLayer, (sprite) =>
             {
+                // The placeholder is only needed for the capture.
+                Destroy(characterRenderer);
                 previews.fullBodySprite = sprite;
                 previews.thumbnailSprite = sprite;
                 OnObjectCharacterSaved?.Invoke(previews);
