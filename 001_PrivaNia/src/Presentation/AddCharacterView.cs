@@ -75,10 +75,10 @@ namespace PrivaNia.Presentation
 		public void LoadAddedCharacters(CharacterData[] addedCharacters)
 		{
 			// Iterates over the elements, so the character array must be at least as long as the
-			// element array.
+			// element array; a null array leaves every slot empty.
 			for(int i = 0; i < storyCharacterElements.Length; ++i)
 			{
-				if(addedCharacters[i] != null)
+				if(addedCharacters?[i] != null)
 				{
 					string characterName = addedCharacters[i].sheetData.name;
 					BodyType bodyType = addedCharacters[i].bodyType;
@@ -90,7 +90,7 @@ namespace PrivaNia.Presentation
 				{
 					storyCharacterElements[i].SetPreviewEmpty();
 				}
-				storyCharacterElements[i].SetEditCharacterButtonActive(addedCharacters[i] != null);
+				storyCharacterElements[i].SetEditCharacterButtonActive(addedCharacters?[i] != null);
 			}
 		}
 

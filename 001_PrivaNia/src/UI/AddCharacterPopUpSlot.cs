@@ -147,11 +147,15 @@ namespace PrivaNia.UI
                 characterThumbnail.sprite = thumbnailSprite;
             }
             
-            // Can only switch visibility off; a visible character keeps the toggle's current
-            // state, so reused slots may stay hidden.
+            // The toggle follows the character's visibility, so a reused slot shows the new
+            // character's state.
             if (!isVisible)
             {
                 TurnOffVisibility();
+            }
+            else if (visibilityToggle != null && !visibilityToggle.IsOn)
+            {
+                visibilityToggle.ToggleState();
             }
             
             if (changeExpressionButton)
@@ -185,8 +189,8 @@ namespace PrivaNia.UI
         public void TurnOffVisibility()
         {
             // Toggling only from on to off keeps repeated calls from switching a hidden character
-            // back on.
-            if (HasCharacter && visibilityToggle.IsOn)
+            // back on. Slots without a toggle have nothing to switch.
+            if (HasCharacter && visibilityToggle != null && visibilityToggle.IsOn)
             {
                 visibilityToggle.ToggleState();
             }

@@ -79,6 +79,13 @@ namespace PrivaNia.UI
                 return;
             }
 
+            // The listener of an earlier setup is removed before the texts are set, so it neither
+            // fires for them nor stays on a stage no longer edited.
+            if (this.stageBeingEditedIndex != -1)
+            {
+                storyInputFields[this.stageBeingEditedIndex].onValueChanged.RemoveListener(OnUpdateStoryText);
+            }
+
             // Defines which stage we are editing now
             this.stageBeingEditedIndex = stageBeingEditedIndex;
 
@@ -125,8 +132,7 @@ namespace PrivaNia.UI
                     storyInputFields[i].text = storyTexts[i];
                     if (isInputActive)
                     {
-                        // Repeated setups add another listener without removing the earlier one.
-                        // OnDestroy removes it only from the last edited stage.
+                        // Removed again by the next setup or by OnDestroy.
                         storyInputFields[i].onValueChanged.AddListener(OnUpdateStoryText);
                     }
                 }
