@@ -167,7 +167,12 @@ namespace PrivaNia.CharacterExportTool
                         }
                         else
                         {
-                            // No expression panel, so no outline is tracked.
+                            // No expression panel, so the lit outline is cleared and none is
+                            // tracked.
+                            if (currentlySelectedExpressionIndex != -1)
+                            {
+                                expressionButtonsOutlines[currentlySelectedExpressionIndex].enabled = false;
+                            }
                             currentlySelectedExpressionIndex = -1;
                         }
                     }

@@ -28,7 +28,11 @@ namespace PrivaNia.CharacterExportTool
 
         public void DownloadButtonClick()
         {
-            // Each press makes a new texture; one not saved is never destroyed here.
+            // Each press makes a new texture; the previous one, if not saved, is destroyed here.
+            if (capture != null)
+            {
+                Destroy(capture);
+            }
             capture = Capture();
             previewImage.texture = capture;
             flashImage.texture = capture;

@@ -240,13 +240,14 @@ namespace PrivaNia.Presentation
                 Position = new Vector3(stageElements.nextElementPositionX, 0, 0)
             };
 
-            // In replace mode, slot 0 of the stage is overwritten and its old content reference is
-            // released straight away; otherwise the new element is appended.
+            // In replace mode, slot 0 of the stage is overwritten and its old item and content
+            // references are released straight away; otherwise the new element is appended.
             if (stageElements.shouldReplaceFirstElement && stageElements.elementsPerStage[stageBeingEditedIndex].Count > 0)
             {
                 AddressableAssetsManager addressablesManager = AddressableAssetsManager.Instance;
                 StageElement oldStageElement = elementsPerStage[stageBeingEditedIndex][0];
 
+                addressablesManager.AddReferenceToRemove(oldStageElement.ItemReference);
                 addressablesManager.AddReferenceToRemove(oldStageElement.ContentReference);
                 addressablesManager.ReleaseRemovedAssets();
 

@@ -289,7 +289,17 @@ namespace PrivaNia.Presentation
 
                         view.Finalize(ScenarioCatalogEndMessage.SelectedScenario);
                     },
-                    () => view.ShowScenarioMusicError());
+                    () =>
+                    {
+                        // The new backdrop is not used, so the references marked active for it are
+                        // released again.
+                        AddressableAssetsManager addressableAssetsManager = Common.Singleton<AddressableAssetsManager>.Instance;
+
+                        addressableAssetsManager.AddReferenceToRemove(scenario.ItemReference);
+                        addressableAssetsManager.AddReferenceToRemove(scenario.ContentReference);
+                        addressableAssetsManager.ReleaseRemovedAssets();
+                        view.ShowScenarioMusicError();
+                    });
                 },
                 () => view.ShowScenariosError());
         }
