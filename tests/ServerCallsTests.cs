@@ -2,7 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Text;
 using PrivaNia.Common;
 using PrivaNia.Communication;
 using PrivaNia.Communication.Model;
@@ -103,6 +105,26 @@ namespace PrivaNia.Tests
 
         private Phase NewPhase(int storyId, string text) => Await<Phase>((ok, error) =>
             saver.SavePhase(new PhaseRequest { story_id = storyId, stage_id = 2, order = 0, text = text, characters = new[] { new PhaseCharacter { story_character_id = 1, position_x = 1.5f } } }, ok, error));
+
+        /// <summary>A server that gives every request the same answer; the URL asset points at it until disposed.</summary>
+        private IDisposable AnsweringWith(int status, string body)
+        {
+            var listener = new HttpListener();
+            string url = "http://127.0.0.1:" + FreePort();
+            listener.Prefixes.Add(url + "/");
+            listener.Start();
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context = await listener.GetContextAsync();
+                    context.Response.StatusCode = status;
+                    context.Response.Close(Encoding.UTF8.GetBytes(body), false);
+                }
+            });
+            PointServerAt(url);
+            return listener;
+        }
 
         private static byte[] Png(byte red)
         {
@@ -268,6 +290,21 @@ namespace PrivaNia.Tests
             new AuthenticatorOnline().Login("Nadie-0000", r => throw new Exception("accepted"), code => refusal = code, e => throw e);
             for (int i = 0; i < 200 && refusal == null; i++) Player.RunFrames(1);
             Assert.False(JsonUtility.FromJson<UserLoginResponse>(refusal).success);
+        }
+
+        [Fact]
+        public void AServerErrorOrARefusedPhaseUpdateEndsInTheErrorCallback()
+        {
+            var manager = Singleton<ServerCommunicationManager>.Instance;
+            using (AnsweringWith(500, "{\"success\":false,\"message\":\"Server Error\"}"))
+            {
+                Assert.True(Fails<UserLoginResponse>((ok, error) => manager.Login("Luz-0000", ok, code => error(), e => error())));
+                Assert.True(Fails<Activity>((ok, error) => manager.SearchActivity("ABC123", ok, code => error(), e => error())));
+            }
+            using (AnsweringWith(200, "{\"success\":false,\"message\":\"The phase was not updated.\"}"))
+            {
+                Assert.True(Fails<Phase>((ok, error) => saver.UpdatePhase(1, new PhaseRequest { story_id = 1, text = "Texto" }, ok, error)));
+            }
         }
 
         [Fact]

@@ -162,8 +162,8 @@ namespace PrivaNia.Communication
                     return;
                 }
 
-                // Only 200 and 402 are handled; any other status invokes no callback at all,
-                // leaving the caller waiting.
+                // 200 logs in and 402 refuses the credential; any other status is a failed
+                // request.
                 switch (res.StatusCode)
                 {
                     case 200: // Success
@@ -176,6 +176,9 @@ namespace PrivaNia.Communication
                     case 402: // Error Treatment
                         Debug.Log("ERROR: "+res.Error);
                         errorCodeOutput?.Invoke(res.Text);
+                        break;
+                    default:
+                        errorOutput?.Invoke(new Exception(res.Error));
                         break;
                 }
             });
@@ -219,7 +222,7 @@ namespace PrivaNia.Communication
             };
 
             // As in Login, HTTP errors come back as responses; statuses other than 200 and 406
-            // invoke no callback.
+            // are failed requests.
             RestClient.Get(requestHTP, (err, res) =>
             {
                 // Error treatment
@@ -261,6 +264,9 @@ namespace PrivaNia.Communication
                     case 406: // 406 Error Treatment
                         Debug.Log("ERROR: " + res.Error);
                         errorCodeOutput?.Invoke(res.Text);
+                        break;
+                    default:
+                        errorOutput?.Invoke(new Exception(res.Error));
                         break;
                 }
             });

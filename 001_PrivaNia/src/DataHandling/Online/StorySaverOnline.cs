@@ -79,14 +79,20 @@ namespace PrivaNia.DataHandling.Online
             );
         }
 
-        /// <summary>
-        /// Unlike SavePhase, the success flag is never checked here, so output can receive whatever
-        /// phase the response holds even on failure.
-        /// </summary>
         public void UpdatePhase(int phaseId, PhaseRequest phaseRequest, Action<Phase> output, Action errorOutput)
         {
             Singleton<ServerCommunicationManager>.Instance.PutPhase(phaseId, phaseRequest,
-                (response) => output?.Invoke(response.phase),
+                (response) =>
+                {
+                    if (response.success)
+                    {
+                        output?.Invoke(response.phase);
+                    }
+                    else
+                    {
+                        errorOutput?.Invoke();
+                    }
+                },
                 (exception) => errorOutput?.Invoke()
             );
         }
