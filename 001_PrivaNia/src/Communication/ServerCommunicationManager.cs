@@ -4,6 +4,7 @@ using PrivaNia.Communication.Model;
 using PrivaNia.Communication.Requests;
 using PrivaNia.Communication.Responses;
 using System;
+using System.Web;
 using UnityEngine;
 
 namespace PrivaNia.Communication
@@ -107,15 +108,15 @@ namespace PrivaNia.Communication
 
 
         /// <summary>
-        /// The name is pasted into the JSON body unescaped, so a quote or backslash in it yields a
-        /// malformed body.
+        /// The name goes into the JSON body as an escaped string, so a quote or backslash in it
+        /// is sent as typed.
         /// </summary>
         public void Register(string name, Action<UserRegisterResponse> output, Action<Exception> errorOutput)
         {
             RequestHelper requestHTP = new RequestHelper
             {
                 Uri = Endpoints.GetBasePath() + "/api/register",
-                BodyString = "{\"name\":\"" + name + "\"}",
+                BodyString = "{\"name\":" + HttpUtility.JavaScriptStringEncode(name, true) + "}",
                 Timeout = 10,
             };
 
@@ -209,11 +210,11 @@ namespace PrivaNia.Communication
         }
 
         /// <summary>
-        /// The code is appended to the query string without URL encoding.
+        /// The code is URL-encoded into the query string.
         /// </summary>
         public void SearchActivity(string activityCode, Action<Activity> output, Action<string> errorCodeOutput, Action<Exception> errorOutput)
         {
-            string requestParameter = "?filter_text=" + activityCode;
+            string requestParameter = "?filter_text=" + Uri.EscapeDataString(activityCode);
 
             RequestHelper requestHTP = new RequestHelper
             {
