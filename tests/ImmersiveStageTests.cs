@@ -5,6 +5,7 @@ using PrivaNia.Communication.Requests;
 using PrivaNia.DataHandling;
 using PrivaNia.Presentation;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Xunit;
 
 namespace PrivaNia.Tests
@@ -214,6 +215,19 @@ namespace PrivaNia.Tests
             Assert.True(IsShown("ImmersiveStage/ImmersiveStageView"));
             Assert.Contains("Current Ambient: plays calma", Shown);
             Assert.Equal(2, Asset<StagesMusicData>("stagesMusicData").data.musicPerStage[0].ObjectId);
+        }
+
+        [Fact]
+        public void ATrackThatFailedToLoadLoadsWhenChosenAgain()
+        {
+            SaveStoryAndOpenStage();
+            // The second track's download fails once: the error screen shows, then retrying loads it.
+            var resolve = AssetReference.AssetResolver;
+            AssetReference.AssetResolver = (name, type) => name == "music2Content" ? null : resolve(name, type);
+            Do("toggle leftButton", "click addMusicButton", "click track1");
+            AssetReference.AssetResolver = resolve;
+            Do("click positiveActionButton", "click track1");
+            Assert.Contains("Current Ambient: plays calma", Shown);
         }
 
         [Fact]

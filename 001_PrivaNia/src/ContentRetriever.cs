@@ -98,6 +98,12 @@ namespace PrivaNia
             }
             else
             {
+                // A failed load is released, so the next request for this reference loads it
+                // again.
+                if (assetReference.OperationHandle.IsValid())
+                {
+                    assetReference.ReleaseAsset();
+                }
                 onError?.Invoke();
             }
         }
