@@ -283,6 +283,30 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
+        public void ASoundTheExportCannotReadIsReportedAndItsRequesterGoes()
+        {
+            ContinueStory("Cuento", 3);
+            string assets = DataFolder + "-streaming";
+            foreach (string file in Directory.GetFiles(Application.streamingAssetsPath, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(assets, Path.GetRelativePath(Application.streamingAssetsPath, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.WriteAllBytes(copy, file.EndsWith("aventura.wav") ? new byte[8] : File.ReadAllBytes(file));
+            }
+            Application.streamingAssetsPath = assets;
+            try
+            {
+                Do("click continueButton", "click downloadContentButton", "click downloadElementsButton");
+                Assert.Contains("The ambient sound named 'aventura' was not found in streaming assets.", Shown);
+                Assert.Null(GameObject.Find("Clip Requester"));
+            }
+            finally
+            {
+                Directory.Delete(assets, true);
+            }
+        }
+
+        [Fact]
         public void DiscardingThePhotoClosesThePreviewAndWritesNothing()
         {
             ContinueStory("Cuento", 3);

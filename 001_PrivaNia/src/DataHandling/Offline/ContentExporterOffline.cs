@@ -79,16 +79,19 @@ namespace PrivaNia.DataHandling.Offline
             if (File.Exists(clipPath))
             {
                 // A temporary GameObject is created to host the coroutine, because this class is
-                // not a MonoBehaviour; it is destroyed once the callback has run.
+                // not a MonoBehaviour; it is destroyed once the clip has arrived, even when the
+                // callback throws.
                 ClipRequester clipRequester = new GameObject("Clip Requester").AddComponent<ClipRequester>();
                 clipRequester.StartCoroutine(clipRequester.GetClip(clipPath, audioType,
                     (AudioClip clip) =>
                     {
-                        // clip is null when the request reports a network error, so this line
-                        // throws in that case.
-                        Debug.Log(clip.length);
-                        onRetrieved?.Invoke(clip);
                         GameObject.Destroy(clipRequester.gameObject);
+                        // clip is null when the request fails or the file cannot be read.
+                        if (clip != null)
+                        {
+                            Debug.Log(clip.length);
+                        }
+                        onRetrieved?.Invoke(clip);
                     })
                 );
             }
