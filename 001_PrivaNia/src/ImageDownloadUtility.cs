@@ -44,7 +44,7 @@ public static class ImageDownloadUtility
         {
             Sprite sprite = null;
             
-            UnityWebRequest webRequest = UnityWebRequestTexture.GetTexture(url);
+            using UnityWebRequest webRequest = UnityWebRequestTexture.GetTexture(url);
 
             yield return webRequest.SendWebRequest();
         

@@ -465,7 +465,7 @@ namespace PrivaNia.DataHandling.Offline
             {
                 AudioClip audioClip = null;
 
-                UnityWebRequest request = UnityWebRequestMultimedia.GetAudioClip(clipPath, audioType);
+                using UnityWebRequest request = UnityWebRequestMultimedia.GetAudioClip(clipPath, audioType);
                 yield return request.SendWebRequest();
 
                 // Only network errors are checked, and HTTP errors still attempt to decode the
