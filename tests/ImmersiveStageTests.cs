@@ -5,6 +5,7 @@ using PrivaNia.Communication.Requests;
 using PrivaNia.DataHandling;
 using PrivaNia.Presentation;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using Xunit;
 
 namespace PrivaNia.Tests
@@ -236,6 +237,19 @@ namespace PrivaNia.Tests
 
             Do("toggle leftButton", "click addMusicButton", "click track1", "click track0", "click returnButton");
             Assert.Contains("Current Ambient: plays aventura", Shown);
+        }
+
+        [Fact]
+        public void ATrackThatFailedToLoadLoadsWhenChosenAgain()
+        {
+            SaveStoryAndOpenStage();
+            // The second track's download fails once: the error screen shows, then retrying loads it.
+            var resolve = AssetReference.AssetResolver;
+            AssetReference.AssetResolver = (name, type) => name == "music2Content" ? null : resolve(name, type);
+            Do("toggle leftButton", "click addMusicButton", "click track1");
+            AssetReference.AssetResolver = resolve;
+            Do("click positiveActionButton", "click track1");
+            Assert.Contains("Current Ambient: plays calma", Shown);
         }
 
         [Fact]

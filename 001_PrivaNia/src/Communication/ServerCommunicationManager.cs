@@ -4,6 +4,7 @@ using PrivaNia.Communication.Model;
 using PrivaNia.Communication.Requests;
 using PrivaNia.Communication.Responses;
 using System;
+using System.Web;
 using UnityEngine;
 
 namespace PrivaNia.Communication
@@ -107,15 +108,15 @@ namespace PrivaNia.Communication
 
 
         /// <summary>
-        /// The name is pasted into the JSON body unescaped, so a quote or backslash in it yields a
-        /// malformed body.
+        /// The name goes into the JSON body as an escaped string, so a quote or backslash in it
+        /// is sent as typed.
         /// </summary>
         public void Register(string name, Action<UserRegisterResponse> output, Action<Exception> errorOutput)
         {
             RequestHelper requestHTP = new RequestHelper
             {
                 Uri = Endpoints.GetBasePath() + "/api/register",
-                BodyString = "{\"name\":\"" + name + "\"}",
+                BodyString = "{\"name\":" + HttpUtility.JavaScriptStringEncode(name, true) + "}",
                 Timeout = 10,
             };
 
@@ -162,8 +163,8 @@ namespace PrivaNia.Communication
                     return;
                 }
 
-                // Only 200 and 402 are handled; any other status invokes no callback at all,
-                // leaving the caller waiting.
+                // 200 logs in and 402 refuses the credential; any other status is a failed
+                // request.
                 switch (res.StatusCode)
                 {
                     case 200: // Success
@@ -176,6 +177,9 @@ namespace PrivaNia.Communication
                     case 402: // Error Treatment
                         Debug.Log("ERROR: "+res.Error);
                         errorCodeOutput?.Invoke(res.Text);
+                        break;
+                    default:
+                        errorOutput?.Invoke(new Exception(res.Error));
                         break;
                 }
             });
@@ -206,11 +210,11 @@ namespace PrivaNia.Communication
         }
 
         /// <summary>
-        /// The code is appended to the query string without URL encoding.
+        /// The code is URL-encoded into the query string.
         /// </summary>
         public void SearchActivity(string activityCode, Action<Activity> output, Action<string> errorCodeOutput, Action<Exception> errorOutput)
         {
-            string requestParameter = "?filter_text=" + activityCode;
+            string requestParameter = "?filter_text=" + Uri.EscapeDataString(activityCode);
 
             RequestHelper requestHTP = new RequestHelper
             {
@@ -219,7 +223,7 @@ namespace PrivaNia.Communication
             };
 
             // As in Login, HTTP errors come back as responses; statuses other than 200 and 406
-            // invoke no callback.
+            // are failed requests.
             RestClient.Get(requestHTP, (err, res) =>
             {
                 // Error treatment
@@ -261,6 +265,9 @@ namespace PrivaNia.Communication
                     case 406: // 406 Error Treatment
                         Debug.Log("ERROR: " + res.Error);
                         errorCodeOutput?.Invoke(res.Text);
+                        break;
+                    default:
+                        errorOutput?.Invoke(new Exception(res.Error));
                         break;
                 }
             });
