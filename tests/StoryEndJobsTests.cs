@@ -258,6 +258,14 @@ namespace PrivaNia.Tests
             Assert.False(Edition.isComplete);
         }
 
+        [Fact]
+        public void ANameTypedAtTheEndIsKeptWhileAStageIsEdited()
+        {
+            ContinueStory("Cuento", 3);
+            Do("type storyNameField El bosque", "click stageEditButtons[2]", "click finishButton", "click continueButton", "click acceptButton");
+            Assert.Contains("storyNameField: input \"El bosque\"", Shown);
+        }
+
         [Theory]
         [InlineData(1)]
         [InlineData(2)]

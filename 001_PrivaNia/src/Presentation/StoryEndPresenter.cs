@@ -168,7 +168,10 @@ namespace PrivaNia.Presentation
                 stageImagesIds = storyEdition.stageImagesIds
             };
 
-            StoryNameEditionOutput = storyNameEdition;
+            StoryNameEditionOutput = new StoryNameEdition
+            {
+                storyName = !string.IsNullOrEmpty(updatedStoryName) ? updatedStoryName : storyNameEdition.storyName
+            };
 
             StoryEndEndMessage message;
 
