@@ -195,13 +195,14 @@ namespace PrivaNia.Presentation
                     musicPerStage[stageIndex] = musicPerStage[contextStageIndex];
 
                     // The copied scenario and music now sit in two stages, so their addressable
-                    // references are marked active again for this stage.
+                    // references are marked active again for this stage. A source stage with no
+                    // scenario or music copies an empty slot, which has no references.
                     AddressableAssetsManager assetsManager = Singleton<AddressableAssetsManager>.Instance;
 
-                    assetsManager.AddActiveReference(scenariosPerStage[stageIndex].ItemReference);
-                    assetsManager.AddActiveReference(scenariosPerStage[stageIndex].ContentReference);
-                    assetsManager.AddActiveReference(musicPerStage[stageIndex].ItemReference);
-                    assetsManager.AddActiveReference(musicPerStage[stageIndex].ContentReference);
+                    assetsManager.AddActiveReference(scenariosPerStage[stageIndex]?.ItemReference);
+                    assetsManager.AddActiveReference(scenariosPerStage[stageIndex]?.ContentReference);
+                    assetsManager.AddActiveReference(musicPerStage[stageIndex]?.ItemReference);
+                    assetsManager.AddActiveReference(musicPerStage[stageIndex]?.ContentReference);
                 }
                 else
                 {
