@@ -236,6 +236,28 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
+        public void ReturningWithoutSavingBringsBackTheSavedStageAfterACleanUp()
+        {
+            SaveStoryAndOpenStage();
+            Do("toggle leftButton", "click cleanStageButton", "click acceptButton");
+            Assert.False(IsShown("object(Clone)"));
+
+            Do("click returnButton", "click acceptButton", "click stageEditButtons[0]");
+            Near(new Vector3(3, -2, 0), Piece("object(Clone)").position);
+            Near(new Vector3(-3, 0, 0), Piece("character(Clone)#1").position);
+        }
+
+        [Fact]
+        public void ACharacterRemovedOnTheStageStaysRemovedAfterReturningWithoutSaving()
+        {
+            SaveStoryAndOpenStage();
+            Do("toggle leftButton", "click addCharactersButton", "click characterSlots[1]/characterAddedPanel/removeCharacterButton", "click acceptButton");
+            Do("click returnButton", "click acceptButton", "click stageEditButtons[0]", "toggle leftButton", "click addCharactersButton");
+            Assert.Single(Player.Find("charactersContainer").GetComponentsInChildren<CharacterBody>());
+            Assert.True(IsShown("characterSlots[1]/characterNotAddedPanel/addNewButton"));
+        }
+
+        [Fact]
         public void ACharacterIsAddedAndEditedThroughTheCharacterEditorAndBackOnTheStage()
         {
             SaveStoryAndOpenStage();

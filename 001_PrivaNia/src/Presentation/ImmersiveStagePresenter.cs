@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PrivaNia.Common;
 using PrivaNia.DataHandling;
 using UnityEngine;
 
@@ -86,9 +85,10 @@ namespace PrivaNia.Presentation
             if (stageElements != null)
             {
                 // A stage with no element list yet gets an empty one, so later clean-up and
-                // write-out always have a list for this stage.
+                // write-out always have a list for this stage. The list is a copy, so a clean-up
+                // reaches the input only when it is written out.
                 addedElementsForStage = stageElements.elementsPerStage[stageBeingEditedIndex] != null
-                    ? stageElements.elementsPerStage[stageBeingEditedIndex]
+                    ? new List<StageElement>(stageElements.elementsPerStage[stageBeingEditedIndex])
                     : new List<StageElement>();
                 view.LoadAddedObjects(addedElementsForStage);
             }
@@ -245,8 +245,11 @@ namespace PrivaNia.Presentation
 
                     view.RemoveCharacterFromStage(addedCharacters[slotIndex], slotIndex);
                     // The slot is set to null rather than removed, so the other slot indices stay
-                    // stable.
+                    // stable. The deletion is already saved, so the input slot and its id are
+                    // cleared too and a return does not bring the character back.
                     addedCharacters[slotIndex] = null;
+                    storyCharacters.addedCharacters[slotIndex] = null;
+                    storyCharacters.storyCharactersIds[slotIndex] = 0;
                 },
                 onError: () =>
                 {
@@ -259,22 +262,20 @@ namespace PrivaNia.Presentation
         {
             var stageBeingEditedIndex = storyEdition.stageBeingEditedIndex;
 
-            // Characters are only hidden, not removed, while each element's asset is released and
-            // the element taken off the stage.
+            // Characters are only hidden, not removed, while each element's asset is queued for
+            // release on the next WriteChanges and the element taken off the stage.
             view.HideAllCharacters();
 
             if (addedElementsForStage != null)
             {
                 for (var i = 0; i < addedElementsForStage.Count; i++)
                 {
-                    var addressableAssetsManager = Singleton<AddressableAssetsManager>.Instance;
-                    addressableAssetsManager.AddReferenceToRemove(addedElementsForStage[i].ContentReference);
-                    addressableAssetsManager.ReleaseRemovedAssets();
+                    removedAssetsReleaser.AddAssetToRemove(addedElementsForStage[i].ContentReference);
                     view.RemoveObjectFromStage(addedElementsForStage[i]);
                 }
 
-                // The list is cleared in place, and it is the same list later written out for this
-                // stage.
+                // This screen's copy is cleared in place, and it is the list later written out for
+                // this stage.
                 addedElementsForStage.Clear();
             }
         }
@@ -294,8 +295,8 @@ namespace PrivaNia.Presentation
             // Transformations are saved before any output is built, so the captured positions
             // belong to the current stage.
             view.SaveAssetsTranformations(storyEdition.stageBeingEditedIndex);
-            // Assets queued by character removal are released here, just before the data leaves
-            // this screen.
+            // Assets queued by character removal and clean-up are released here, just before the
+            // data leaves this screen.
             removedAssetsReleaser.ReleaseRemovedAssets();
             WriteStoryEditionOutput(storyEdition.stageBeingEditedIndex);
             WriteStoryCharactersOutput(nextCharacterSlotIndex, characterSpawnPositionX, isSingleSheet, preserveSheetsOnReturn);
@@ -532,7 +533,7 @@ namespace PrivaNia.Presentation
 
             // Return discards this session's edits by handing back the input objects unchanged,
             // except that addedCharacters here is the original array, not the clones edited in
-            // this presenter.
+            // this presenter; a removal, already saved, is cleared from it as well.
             StoryCharactersOutput = storyCharacters;
             StageScenariosOutput = stageScenarios;
             StageElementsOutput = stageElements;
@@ -541,10 +542,11 @@ namespace PrivaNia.Presentation
             WriteStoryEditionOutput(newLastCompletedStageIndex);
 
             // Slots may be null after a removal, so only present characters have their
-            // transformations for the edited stage reset.
+            // transformations for the edited stage reset; a stage saved before keeps its saved
+            // ones.
             for (var i = 0; i < StoryCharactersOutput.addedCharacters.Length; ++i)
             {
-                if (StoryCharactersOutput.addedCharacters[i] != null)
+                if (StoryCharactersOutput.addedCharacters[i] != null && storyEdition.stageBeingEditedIndex > storyEdition.lastCompletedStageIndex)
                 {
                     StoryCharactersOutput.addedCharacters[i].ResetTransformationsForStage(storyEdition.stageBeingEditedIndex);
                 }
