@@ -417,8 +417,8 @@ namespace PrivaNia.Presentation
 
         private void OnSelectCharacterFace(int slotIndex)
         {
-            // This reads the input array, not the cloned addedCharacters.
-            var character = storyCharacters.addedCharacters[slotIndex];
+            // This reads the cloned addedCharacters that the stage was loaded with.
+            var character = addedCharacters[slotIndex];
             view.FocusOnCharacter(character, true);
         }
 
@@ -440,8 +440,8 @@ namespace PrivaNia.Presentation
 
         private void OnToggleCharacterVisibility(int slotIndex, bool isOn)
         {
-            // Visibility is set on the input character, not its clone.
-            view.SetCharacterVisible(storyCharacters.addedCharacters[slotIndex], isOn);
+            // Visibility is set on the clone shown on stage.
+            view.SetCharacterVisible(addedCharacters[slotIndex], isOn);
         }
 
         private void OnSelectChangeExpression(int slotIndex)
