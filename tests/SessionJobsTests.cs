@@ -15,6 +15,7 @@ namespace PrivaNia.Tests
         public void StartShowsTheLoginScreenWithItsMusic()
         {
             Assert.True(IsShown("Login/LoginView/loginPanel/loginInputField"));
+            Assert.False(IsShown("Loading/LoadingView/loadingPanel"));
             Assert.Contains("Track: plays amb_intro", Shown);
         }
 

@@ -119,8 +119,10 @@ namespace PrivaNia
 
             loadOperation.allowSceneActivation = true;
 
-            // Runs in the same frame activation is allowed, so it relies on the loading scene's
-            // objects being findable by then.
+            // Activation happens on a later frame, so the search waits until the loading scene's
+            // objects are there.
+            yield return new WaitUntil(() => loadOperation.isDone);
+
             loadingView = FindObjectOfType<LoadingView>();
             loadingView.SetLoadingActive(false);
         }

@@ -17,15 +17,11 @@ namespace UnityEngine
         public bool isDone => done;
         public float progress { get; internal set; }
 
-        /// <summary>A load held at 0.9 activates as soon as this is set, so its objects are there at once.</summary>
+        /// <summary>A load held at 0.9 activates on the next frame after this is set, as Unity's does.</summary>
         public bool allowSceneActivation
         {
             get => allowActivation;
-            set
-            {
-                allowActivation = value;
-                if (value && !done && progress >= 0.9f && activate != null) Activate();
-            }
+            set => allowActivation = value;
         }
 
         internal void Activate()
