@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using PrivaNia.Achievements;
+using PrivaNia.Audio;
 using PrivaNia.Communication.Requests;
 using PrivaNia.DataHandling;
 using UnityEngine;
@@ -42,6 +43,13 @@ namespace PrivaNia.Tests
             }, null);
             Do("click startButton", "click actionButton", "click backButton", "click story1/storyPreviewPanel/editButton", "click stageEditButtons[1]",
                 "click bigNotificationDismissButton");
+        }
+
+        /// <summary>A click followed by a third of a second, not the second or more that a typed command settles for.</summary>
+        private void ClickAtOnce(string path)
+        {
+            Player.Click(Player.Find(path));
+            Player.RunFrames(10);
         }
 
         private static float Db(PrivaNia.Player.PlayerSession session, string parameter)
@@ -176,6 +184,32 @@ namespace PrivaNia.Tests
             Do("click cancelButton", "toggle rightButton", "click achievementsButton");
             Assert.Contains("Current Track: plays amb_introflutes", Do("wait 2"));
             Assert.DoesNotContain("aventura", Shown);
+        }
+
+        [Fact]
+        public void AViewLeftAndOpenedAgainAtOnceKeepsItsMusicAndItsAmbient()
+        {
+            SavedStoryOnSecondStage();
+            Do("toggle rightButton", "click achievementsButton");
+            ClickAtOnce("AchievementsView/returnButton");
+            ClickAtOnce("rightButton");
+            ClickAtOnce("achievementsButton");
+            Assert.Contains("Current Track: plays amb_introflutes", Do("wait 2"));
+
+            Do("click AchievementsView/returnButton", "toggle rightButton");
+            ClickAtOnce("achievementsButton");
+            ClickAtOnce("AchievementsView/returnButton");
+            Assert.Contains("Current Ambient: plays aventura", Do("wait 2"));
+        }
+
+        [Fact]
+        public void ASecondAmbientManagerGivesWayToThePersistentOne()
+        {
+            Player.Start();
+            AmbientSoundSceneManager persistent = AmbientSoundSceneManager.sceneInstance;
+            new GameObject("Ambient").AddComponent<AmbientSoundSceneManager>();
+            Do("wait 1");
+            Assert.Same(persistent, AmbientSoundSceneManager.sceneInstance);
         }
 
         [Fact]

@@ -73,9 +73,10 @@ namespace PrivaNia.Audio
 
         private void Start()
         {
-            // Claim the static slot again in Start, so this manager is the one used after the
-            // Awake logic.
-            sceneInstance = this;
+            // Claim the static slot in Start only while no manager holds it; a newcomer dropped in
+            // Awake must not take it from the persistent manager.
+            if (!sceneInstance)
+                sceneInstance = this;
         }
 
         public void PlayAmbientSound(AudioClip clip)
@@ -102,10 +103,13 @@ namespace PrivaNia.Audio
         {
             if (clip)
             {
-                // Same clip already playing: do nothing so it does not restart; a playing source
-                // with a null clip would throw here.
+                // Same clip already playing: it does not restart, and a fade still running away
+                // from it is stopped; a playing source with a null clip would throw here.
                 if (currentAmbient.isPlaying && currentAmbient.clip.name == clip.name)
                 {
+                    StopAllCoroutines();
+                    currentAmbient.volume = 1;
+                    nextAmbient.Stop();
                     return;
                 }
 

@@ -95,9 +95,13 @@ namespace PrivaNia.Audio
             if (clip)
             {
                 // If the track of that name is already playing, no need to
-                // assign the audio clip again to the next track
+                // assign the audio clip again to the next track; a fade still
+                // running away from it is stopped
                 if (currentTrack.isPlaying && currentTrack.clip.name == clip.name)
                 {
+                    StopAllCoroutines();
+                    currentTrack.volume = 1.0f;
+                    nextTrack.Stop();
                     return;
                 }
 
