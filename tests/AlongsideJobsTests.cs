@@ -155,6 +155,20 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
+        public void LeavingTheStageStopsTheNarrationAndDropsWhatWaits()
+        {
+            NewStoryOnStage();
+            PassTutorials();
+            Do("click helpButton");
+            for (int i = 0; i < 3; i++) ClickAtOnce("buttonSfx");
+            ClickAtOnce("HelpView/returnButton");
+            ClickAtOnce("helpButton");
+            Assert.DoesNotContain("Audio Source Locutions", Player.Output());
+            ClickAtOnce("buttonSfx");
+            Assert.DoesNotContain("Audio Source Locutions", Do("wait 1"));
+        }
+
+        [Fact]
         public void VolumeSlidersSetTheMixerConfirmSavesAndCancelRestores()
         {
             Player.Start();

@@ -77,6 +77,10 @@ namespace PrivaNia.Audio
                 StopCoroutine(locutionRoutine);
                 locutionRoutine = null;
             }
+
+            // The clip playing and those still queued are dropped, so later narration starts alone.
+            locutionQueue.Clear();
+            audioSourceLocutions.Stop();
         }
 
         /// <summary>
