@@ -306,6 +306,18 @@ namespace PrivaNia.Tests
         }
 
         [Fact]
+        public void NoticesHeldWhilePausedShowUpToTheCapOnResume()
+        {
+            Player.Start();
+            var manager = NotificationManager.instance;
+            manager.PauseNotifications();
+            for (int i = 1; i <= 6; i++) manager.AddGlobalAchievementNotification("Logro " + i, "");
+            manager.ResumeNotifications();
+            Do("wait 1");
+            Assert.Equal(5, Object.FindObjectsOfType<Notification>().Count(n => !n.IsHidden()));
+        }
+
+        [Fact]
         public void SavedVolumesAreClampedToTheMixerRange()
         {
             Directory.CreateDirectory(DataFolder);

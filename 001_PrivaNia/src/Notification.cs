@@ -29,7 +29,8 @@ namespace PrivaNia
 
         private Animator animController;
         /// <summary>
-        /// Starts true so a fresh or recycled notice counts as waiting to be shown.
+        /// Starts true so a fresh or recycled notice counts as waiting to be shown; false once it
+        /// starts showing.
         /// </summary>
         private bool hidden = true;
 
@@ -68,6 +69,7 @@ namespace PrivaNia
             }
 
             animController.SetTrigger("ShowTrigger");
+            hidden = false;
 
             StartCoroutine(ShowCR());
         }
@@ -79,7 +81,6 @@ namespace PrivaNia
             yield return new WaitForSeconds(.5f);
 
             EnableButtons();
-            hidden = false;
         }
 
         public void Dismiss()

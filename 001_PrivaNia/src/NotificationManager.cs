@@ -132,9 +132,9 @@ namespace PrivaNia
 
         private void Notify(Notification notification)
         {
-            // Counts all listed notices, shown or waiting, so once the list is longer than the cap
-            // nothing new starts until some are removed.
-            if (notification.IsHidden() && notifications.Count <= maxNotificationCount)
+            // Uses list position as the slot, as RemoveNotification does, so only the oldest
+            // notices up to the cap start and the rest wait until some are removed.
+            if (notification.IsHidden() && notifications.IndexOf(notification) < maxNotificationCount)
             {
                 notification.StartNotification();
             }
