@@ -160,11 +160,13 @@ namespace PrivaNia.UI
             audioButton.interactable = true;
             videoTimeSlider.interactable = true;
             playButtonImage.sprite = pauseIcon;
+            isPaused = false;
         }
 
         private void EndReached(VideoPlayer player)
         {
             playButtonImage.sprite = playIcon;
+            isPaused = true;
             OnCompletePlayback?.Invoke();
         }
 
