@@ -38,11 +38,11 @@ namespace PrivaNia
             // Clips are matched by substring, so the first clip whose name merely contains "Show"
             // or "Hide" sets the duration; with no match the duration is 0 and the callback runs
             // after a zero-second wait.
-            AnimationClip showHideAnimClip = Array.Find(animator.runtimeAnimatorController.animationClips, clip => clip.name.Contains(ShowPanelTriggerName));
-            AnimationClip hideShowAnimClip = Array.Find(animator.runtimeAnimatorController.animationClips, clip => clip.name.Contains(HidePanelTriggerName));
+            AnimationClip showAnimClip = Array.Find(animator.runtimeAnimatorController.animationClips, clip => clip.name.Contains(ShowPanelTriggerName));
+            AnimationClip hideAnimClip = Array.Find(animator.runtimeAnimatorController.animationClips, clip => clip.name.Contains(HidePanelTriggerName));
 
-            showDuration = showHideAnimClip != null ? showHideAnimClip.length : 0f;
-            hideDuration = hideShowAnimClip != null ? hideShowAnimClip.length : 0f;
+            showDuration = showAnimClip != null ? showAnimClip.length : 0f;
+            hideDuration = hideAnimClip != null ? hideAnimClip.length : 0f;
         }
         /// <summary>
         /// Clearing the handle before the callback lets onComplete start a new Show or Hide without
