@@ -26,10 +26,10 @@ public class EventIfClickOutside : MonoBehaviour
 
 	private void Update()
 	{
-		HideIfClickedOutside();
+		InvokeIfClickedOutside();
 	}
 
-	void HideIfClickedOutside()
+	void InvokeIfClickedOutside()
 	{
 		if (Input.GetMouseButtonDown(0) && gameObject.activeSelf && !RectTransformUtility.RectangleContainsScreenPoint(rectTransform, Input.mousePosition, mainCamera))
 		{
