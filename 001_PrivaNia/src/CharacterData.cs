@@ -29,21 +29,21 @@ namespace PrivaNia
         /// Per-stage arrays hold three entries, indexed by stage 0..2. In the nullable ones, null
         /// means no value is set for that stage.
         /// </summary>
-        public CharacterExpression[] Expressions { get; set; } = new CharacterExpression[3];
-        public Vector3?[] Positions { get; set; } = new Vector3?[3];
-        public float?[] ScaleFactors { get; set; } = new float?[3];
-        public float?[] Rotations { get; set; } = new float?[3];
-        public bool[] Flipped { get; set; } = new bool[3];
-        public bool[] IsHidden { get; set; } = new bool[3];
+        public CharacterExpression[] Expressions { get; set; } = new CharacterExpression[StoryData.StagesCount];
+        public Vector3?[] Positions { get; set; } = new Vector3?[StoryData.StagesCount];
+        public float?[] ScaleFactors { get; set; } = new float?[StoryData.StagesCount];
+        public float?[] Rotations { get; set; } = new float?[StoryData.StagesCount];
+        public bool[] Flipped { get; set; } = new bool[StoryData.StagesCount];
+        public bool[] IsHidden { get; set; } = new bool[StoryData.StagesCount];
 
-        public Vector3?[] LeftHandTargetPositions { get; set; } = new Vector3?[3];
-        public Vector3?[] RightHandTargetPositions { get; set; } = new Vector3?[3];
-        public Vector3?[] LeftFootTargetPositions { get; set; } = new Vector3?[3];
-        public Vector3?[] RightFootTargetPositions { get; set; } = new Vector3?[3];
-        public float?[] LeftHandTargetRotations { get; set; } = new float?[3];
-        public float?[] RightHandTargetRotations { get; set; } = new float?[3];
-        public float?[] LeftFootTargetRotations { get; set; } = new float?[3];
-        public float?[] RightFootTargetRotations { get; set; } = new float?[3];
+        public Vector3?[] LeftHandTargetPositions { get; set; } = new Vector3?[StoryData.StagesCount];
+        public Vector3?[] RightHandTargetPositions { get; set; } = new Vector3?[StoryData.StagesCount];
+        public Vector3?[] LeftFootTargetPositions { get; set; } = new Vector3?[StoryData.StagesCount];
+        public Vector3?[] RightFootTargetPositions { get; set; } = new Vector3?[StoryData.StagesCount];
+        public float?[] LeftHandTargetRotations { get; set; } = new float?[StoryData.StagesCount];
+        public float?[] RightHandTargetRotations { get; set; } = new float?[StoryData.StagesCount];
+        public float?[] LeftFootTargetRotations { get; set; } = new float?[StoryData.StagesCount];
+        public float?[] RightFootTargetRotations { get; set; } = new float?[StoryData.StagesCount];
 
         public bool wasAddedThroughStoryChanges;
 
