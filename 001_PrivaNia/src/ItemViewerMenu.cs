@@ -106,9 +106,7 @@ namespace PrivaNia
 
         private void StartDisplacing(bool advance)
         {
-            RectTransform currentPageRect = currentPageContainer.transform as RectTransform;
-            RectTransform followingPageRect = followingPageContainer.transform as RectTransform;
-            pagesDisplacing = StartCoroutine(pageTransitioner.StartDisplacing(currentPageRect, followingPageRect, advance, () => {
+            pagesDisplacing = StartCoroutine(pageTransitioner.StartDisplacing(currentPageContainer, followingPageContainer, advance, () => {
                  pagesDisplacing = null;
                  SwapPages();
             }));
