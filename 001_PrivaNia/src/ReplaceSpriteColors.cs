@@ -14,7 +14,7 @@ namespace PrivaNia {
         /// Renderer.material already returns a per-renderer instance; an Image shares its material,
         /// so it is cloned and assigned first to avoid tinting every Image using it.
         /// </summary>
-        private void ChacheMaterials() {
+        private void CacheMaterials() {
             Renderer renderer = GetComponent<Renderer>();
             Image image = GetComponent<Image>();
             if (renderer != null) {
@@ -33,7 +33,7 @@ namespace PrivaNia {
         /// </summary>
         public void SetMask(Sprite mask) {
             if (!currentMaterial) {
-                ChacheMaterials();
+                CacheMaterials();
             }
 
             if (currentMaterial) {
@@ -46,7 +46,7 @@ namespace PrivaNia {
         /// </summary>
         public void ReplaceColors(Color? skinColor, Color? hairColor) {
             if (!currentMaterial) {
-                ChacheMaterials();
+                CacheMaterials();
             }
 
             if (currentMaterial) {
