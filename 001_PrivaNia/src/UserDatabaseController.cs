@@ -112,25 +112,25 @@ public class UserDatabaseController
             return false;
 
         // Separate userName-Code
-        string[] userName = credential.Split(userNameSeparator);
+        string[] credentialParts = credential.Split(userNameSeparator);
 
         // Validate split durability
-        if ( userName == null || userName.Length != 2 )
+        if ( credentialParts == null || credentialParts.Length != 2 )
             return false;
 
         // name is set before the code checks, so it can be non-null when false is returned.
-        name = userName[0];
+        name = credentialParts[0];
 
         // Validate code size
-        if ( userName[1].Length != codeSize )
+        if ( credentialParts[1].Length != codeSize )
             return false;
 
         // Validate code is a number
-        if( ! int.TryParse(userName[1], out code) )
+        if( ! int.TryParse(credentialParts[1], out code) )
             return false;
         
         User foundUser = userList.users.Find( (User user) => { 
-            return user.name == userName[0] && user.code == code; } 
+            return user.name == credentialParts[0] && user.code == code; } 
         );
 
         if ( foundUser == null )
