@@ -31,7 +31,7 @@ public class UserDatabaseController
     /// </summary>
     private int highestAvailableCode = 9999;
     /// <summary>
-    /// Must equal the pad width used in CreateUser, or UserExists rejects every credential.
+    /// The pad width of the code in a credential; UserExists rejects a code of any other length.
     /// </summary>
     private int codeSize = 4;
 
@@ -84,9 +84,8 @@ public class UserDatabaseController
         }
 
         newCode = newUser.code;
-        // Uses '-' and 4 directly; these match userNameSeparator and codeSize. Example: name
-        // "Ana", code 12 gives "Ana-0012".
-        credential = newUser.name + '-' + newUser.code.ToString().PadLeft(4, '0');
+        // Example: name "Ana", code 12 gives "Ana-0012".
+        credential = newUser.name + userNameSeparator + newUser.code.ToString().PadLeft(codeSize, '0');
 
         // Add user to the database
         userList.users.Add(newUser);
