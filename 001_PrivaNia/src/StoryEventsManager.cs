@@ -185,7 +185,7 @@ namespace PrivaNia
 						NotificationManager.instance.AddLocalAchievementNotification(data.text);
 
 						// Status slot index, e.g. stage 1 with starNumber 2 unlocks slot 5.
-						localAchievementsStatusData.data.Unlock(data.stage * 3 + data.starNumber);
+						localAchievementsStatusData.data.Unlock(data.stage * StoryData.LocalAchievementsPerStage + data.starNumber);
 					}
 					else if (eventsData.EventsData[i] is GlobalAchievementData)
 					{
