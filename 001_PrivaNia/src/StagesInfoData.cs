@@ -11,6 +11,6 @@ namespace PrivaNia
         /// <summary>
         /// Three titles, matching the three stages of a story.
         /// </summary>
-        public string[] stageTitles = new string[3];
+        public string[] stageTitles = new string[StoryData.StagesCount];
     }
 }
