@@ -31,7 +31,7 @@ public class UserDatabaseController
     /// </summary>
     private int highestAvailableCode = 9999;
     /// <summary>
-    /// Must equal the pad width used in CreateUser, or UserExists rejects every credential.
+    /// The pad width of the code in a credential; UserExists rejects a code of any other length.
     /// </summary>
     private int codeSize = 4;
 
@@ -84,9 +84,8 @@ public class UserDatabaseController
         }
 
         newCode = newUser.code;
-        // Uses '-' and 4 directly; these match userNameSeparator and codeSize. Example: name
-        // "Ana", code 12 gives "Ana-0012".
-        credential = newUser.name + '-' + newUser.code.ToString().PadLeft(4, '0');
+        // Example: name "Ana", code 12 gives "Ana-0012".
+        credential = newUser.name + userNameSeparator + newUser.code.ToString().PadLeft(codeSize, '0');
 
         // Add user to the database
         userList.users.Add(newUser);
@@ -112,25 +111,25 @@ public class UserDatabaseController
             return false;
 
         // Separate userName-Code
-        string[] userName = credential.Split(userNameSeparator);
+        string[] credentialParts = credential.Split(userNameSeparator);
 
         // Validate split durability
-        if ( userName == null || userName.Length != 2 )
+        if ( credentialParts == null || credentialParts.Length != 2 )
             return false;
 
         // name is set before the code checks, so it can be non-null when false is returned.
-        name = userName[0];
+        name = credentialParts[0];
 
         // Validate code size
-        if ( userName[1].Length != codeSize )
+        if ( credentialParts[1].Length != codeSize )
             return false;
 
         // Validate code is a number
-        if( ! int.TryParse(userName[1], out code) )
+        if( ! int.TryParse(credentialParts[1], out code) )
             return false;
         
         User foundUser = userList.users.Find( (User user) => { 
-            return user.name == userName[0] && user.code == code; } 
+            return user.name == credentialParts[0] && user.code == code; } 
         );
 
         if ( foundUser == null )
