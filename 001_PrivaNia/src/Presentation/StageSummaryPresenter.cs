@@ -91,14 +91,14 @@ namespace PrivaNia.Presentation
         {
             int currentStageIndex = storyEdition.stageBeingEditedIndex;
             // The story has stages 0 to 2, so index 2 is the last stage.
-            int numberOfStages = 2;
+            int lastStageIndex = 2;
             int lastCompletedStageIndex = storyEdition.lastCompletedStageIndex;
             int newLastCompletedStageIndex = Math.Max(lastCompletedStageIndex, storyEdition.stageBeingEditedIndex);
             // Capped at the last stage. Example: last completed 1 and editing 2 give 2, so the
             // next index stays 2 and the end message is finish.
-            int nextStageIndex = Math.Min(newLastCompletedStageIndex + 1, numberOfStages);
+            int nextStageIndex = Math.Min(newLastCompletedStageIndex + 1, lastStageIndex);
 
-            StageSummaryEndMessage endMessage = newLastCompletedStageIndex != numberOfStages ?
+            StageSummaryEndMessage endMessage = newLastCompletedStageIndex != lastStageIndex ?
                 StageSummaryEndMessage.ContinuedToNextStage :
                 StageSummaryEndMessage.ContinuedToFinish;
 
@@ -106,7 +106,7 @@ namespace PrivaNia.Presentation
 
             // A stage already saved before has server ids, so it is updated in place instead of
             // created again.
-            bool isEditingPreviousStage = lastCompletedStageIndex >= currentStageIndex || lastCompletedStageIndex == numberOfStages;
+            bool isEditingPreviousStage = lastCompletedStageIndex >= currentStageIndex || lastCompletedStageIndex == lastStageIndex;
 
             SaveStageData(currentStageIndex, isEditingPreviousStage, (phase, phaseImage) =>
             {
