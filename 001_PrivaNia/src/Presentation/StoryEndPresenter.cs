@@ -198,10 +198,10 @@ namespace PrivaNia.Presentation
         private void OnSelectStageDetails(int stageIndex)
         {
             // stageIndex must be within both per-stage arrays.
-            string puzzleKey = storyText.textsPerStage[stageIndex];
+            string stageText = storyText.textsPerStage[stageIndex];
             Sprite screenshot = stageScenarios.stageScreenshotsPerStage[stageIndex];
 
-            view.ShowStageDetails(stageIndex, puzzleKey, screenshot);
+            view.ShowStageDetails(stageIndex, stageText, screenshot);
         }
     }
 }
