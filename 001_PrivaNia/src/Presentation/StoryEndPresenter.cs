@@ -47,7 +47,6 @@ namespace PrivaNia.Presentation
 
             if (storyEdition != null)
             {
-                int _ = storyEdition.stageBeingEditedIndex;
                 linkedActivityId = storyEdition.linkedActivityId;
 
                 view.InitializeStoryDetailsPopUp(storyEdition.lastCompletedStageIndex);
