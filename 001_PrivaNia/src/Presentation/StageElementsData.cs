@@ -19,7 +19,7 @@ namespace PrivaNia.Presentation
     /// </summary>
     public class StageElements
     {
-        public List<StageElement>[] elementsPerStage = new List<StageElement>[3];
+        public List<StageElement>[] elementsPerStage = new List<StageElement>[StoryData.StagesCount];
         public StageElement elementAddedThroughChanges;
         public float nextElementPositionX;
         public bool shouldReplaceFirstElement;

@@ -19,9 +19,9 @@ namespace PrivaNia.Presentation
     /// </summary>
     public class StageScenarios
     {
-        public StageScenario[] scenariosPerStage = new StageScenario[3];
-        public Sprite[] stageScreenshotsPerStage = new Sprite[3];
-        public Vector3?[] cameraPositionsPerStage = new Vector3?[3];
+        public StageScenario[] scenariosPerStage = new StageScenario[StoryData.StagesCount];
+        public Sprite[] stageScreenshotsPerStage = new Sprite[StoryData.StagesCount];
+        public Vector3?[] cameraPositionsPerStage = new Vector3?[StoryData.StagesCount];
 
         /// <summary>
         /// Returns null with a null file name when the index is outside 0 to 2 or the stage has no
@@ -32,7 +32,7 @@ namespace PrivaNia.Presentation
             byte[] result = null;
             fileName = null;
 
-            if(stageIndex >= 0 && stageIndex < 3 && stageScreenshotsPerStage[stageIndex] != null)
+            if(stageIndex >= 0 && stageIndex < StoryData.StagesCount && stageScreenshotsPerStage[stageIndex] != null)
             {
                 result = stageScreenshotsPerStage[stageIndex].texture.EncodeToPNG();
                 // File name is story id and stage index; story 12 stage 1 gives 12_1.png.

@@ -18,7 +18,7 @@ namespace PrivaNia.Presentation
     /// </summary>
     public class StagesMusic
     {
-        public StageMusic[] musicPerStage = new StageMusic[3];
+        public StageMusic[] musicPerStage = new StageMusic[StoryData.StagesCount];
 
         /// <summary>
         /// Queues item and content references of every set stage, then releases them once.

@@ -20,9 +20,9 @@ namespace PrivaNia.Presentation
     /// </summary>
     public class StoryCharacters
     {
-        public int[] storyCharactersIds = new int[4];
-        public CharacterData[] addedCharacters = new CharacterData[4];
-        public int[][] phaseCharactersIdsPerStage = new int[3][];
+        public int[] storyCharactersIds = new int[StoryData.CharacterSlotsCount];
+        public CharacterData[] addedCharacters = new CharacterData[StoryData.CharacterSlotsCount];
+        public int[][] phaseCharactersIdsPerStage = new int[StoryData.StagesCount][];
         public CharacterData[] partiallyDefinedCharacters;
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace PrivaNia.Presentation
         public int lastCompletedStageIndex = -1;
         public bool isNewStory;
         public bool isComplete;
-        public int[] stagesIds = new int[3];
-        public int[] stageImagesIds = new int[3];
+        public int[] stagesIds = new int[StoryData.StagesCount];
+        public int[] stageImagesIds = new int[StoryData.StagesCount];
     }
 }

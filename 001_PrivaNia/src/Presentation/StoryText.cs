@@ -7,6 +7,6 @@ namespace PrivaNia.Presentation
 		/// <summary>
 		/// Three slots, one per stage; new entries start null until a text is written.
 		/// </summary>
-		public string[] textsPerStage = new string[3];
+		public string[] textsPerStage = new string[StoryData.StagesCount];
 	}
 }
