@@ -282,7 +282,7 @@ namespace PrivaNia.Presentation
             view.SetStoryProgress(progressState);
 
             // Update story stages info
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoryData.StagesCount; i++)
             {
                 // Assumes stageIds has at least 3 entries. A stage id of -1 means the stage does
                 // not exist yet, so its edit button is hidden.
@@ -457,9 +457,9 @@ namespace PrivaNia.Presentation
             view.ShowLoading();
 
             // Story edition only works with 4 cameo characters.
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i < StoryData.StagesCount; ++i)
             {
-                storyData.phaseCharactersIdsPerStage[i] = new int[4];
+                storyData.phaseCharactersIdsPerStage[i] = new int[StoryData.CharacterSlotsCount];
             }
 
             // Load story characters
@@ -471,7 +471,7 @@ namespace PrivaNia.Presentation
                 // count reaches 3. A failed stage shows an error and stops the count, so the view
                 // never opens.
                 int stagesLoadedCount = 0;
-                for (int i = 0; i < 3; ++i)
+                for (int i = 0; i < StoryData.StagesCount; ++i)
                 {
                     if (storyData.stageIds[i] != -1)
                     {
@@ -482,7 +482,7 @@ namespace PrivaNia.Presentation
                             {
                                 // Increments only after the phase data has loaded, so the view is
                                 // never shown with a stage still missing.
-                                if (++stagesLoadedCount == 3)
+                                if (++stagesLoadedCount == StoryData.StagesCount)
                                 {
                                     view.HideLoading();
                                     ShowStoryViewScreen(storyData);
@@ -502,7 +502,7 @@ namespace PrivaNia.Presentation
                     }
                     else
                     {
-                        if (++stagesLoadedCount == 3)
+                        if (++stagesLoadedCount == StoryData.StagesCount)
                         {
                             view.HideLoading();
                             ShowStoryViewScreen(storyData);

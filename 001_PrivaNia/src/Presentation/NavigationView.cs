@@ -34,8 +34,8 @@ namespace PrivaNia.Presentation
         /// <summary>
         /// Sized for the 3 stages. The presenter and SetStagesPreviews index 0 to 2 directly.
         /// </summary>
-        [SerializeField] private Image[] stagePreviews = new Image[3];
-        [SerializeField] private Button[] stageEditButtons = new Button[3];
+        [SerializeField] private Image[] stagePreviews = new Image[StoryData.StagesCount];
+        [SerializeField] private Button[] stageEditButtons = new Button[StoryData.StagesCount];
         [SerializeField] private TMPro.TMP_Text storyNameText = default;
         [SerializeField] private Button continueStoryInViewButton = default;
         [SerializeField] private Sprite stageThumbnailPlaceholder = default;
@@ -45,7 +45,7 @@ namespace PrivaNia.Presentation
         /// Four character slots. LoadCharacters indexes them by the position in addedCharacters, so
         /// that array must not be longer than this one.
         /// </summary>
-        [SerializeField] private PrivaNia.UI.StoryCharacterElement[] characterSlots = new PrivaNia.UI.StoryCharacterElement[4];
+        [SerializeField] private PrivaNia.UI.StoryCharacterElement[] characterSlots = new PrivaNia.UI.StoryCharacterElement[StoryData.CharacterSlotsCount];
         [SerializeField] private StoryProgressView storyProgressView = default;
         [SerializeField] private LocalAchievementsStarsGroup localAchievementsStarsGroup = default;
         [SerializeField] private Button deleteStoryButton = default;
@@ -275,7 +275,7 @@ namespace PrivaNia.Presentation
                 return;
             }
 
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i < StoryData.StagesCount; ++i)
             {
                 stagePreviews[i].sprite = stageCaptures[i] != null ? stageCaptures[i] : stageThumbnailPlaceholder;
             }

@@ -24,7 +24,7 @@ namespace PrivaNia.Presentation
         /// Four slots; LoadCharacters indexes them in step with addedCharacters, which must be no
         /// longer than this array.
         /// </summary>
-        [SerializeField] private CharacterSlotCanvasGroupPair[] characterSlots = new CharacterSlotCanvasGroupPair[4];
+        [SerializeField] private CharacterSlotCanvasGroupPair[] characterSlots = new CharacterSlotCanvasGroupPair[StoryData.CharacterSlotsCount];
 
         [Header("Input & Output Data")]
         [SerializeField] private StoryEditionData storyEditionData = default;

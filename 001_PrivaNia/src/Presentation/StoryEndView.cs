@@ -22,12 +22,12 @@ namespace PrivaNia.Presentation
         /// Sized for three stages. AddEditButtonsListeners maps each button's array position to the
         /// stage index it reports.
         /// </summary>
-        [SerializeField] private Button[] stageEditButtons = new Button[3];
+        [SerializeField] private Button[] stageEditButtons = new Button[StoryData.StagesCount];
         /// <summary>
         /// SetStagesPreviews always writes indices 0 to 2, so this array must keep at least three
         /// images.
         /// </summary>
-        [SerializeField] private Image[] stagePreviews = new Image[3];
+        [SerializeField] private Image[] stagePreviews = new Image[StoryData.StagesCount];
         [SerializeField] private TMPro.TMP_InputField storyNameField = default; 
         [SerializeField] private StorySummaryPopupsController storySummaryPopupsController = default;
         [SerializeField] private StageDetailsPopUp stageDetailsPopUp = default;
@@ -174,7 +174,7 @@ namespace PrivaNia.Presentation
         {
             // The loop always runs for three stages. stageCaptures must be non-null and hold at
             // least three sprites, or this throws.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoryData.StagesCount; i++)
             {
                 stagePreviews[i].sprite = stageCaptures[i];
             }

@@ -20,7 +20,7 @@ namespace PrivaNia.Presentation
         /// SetStagesPreviews always writes indices 0 to 2, so this array must keep at least three
         /// images.
         /// </summary>
-        [SerializeField] private Image[] stagePreviews = new Image[3];
+        [SerializeField] private Image[] stagePreviews = new Image[StoryData.StagesCount];
         [SerializeField] private TMPro.TMP_Text storyDescriptionText = default;
         [SerializeField] private GameObject downloadPopup = default;
         [SerializeField] private Button downloadElementsButton = default;
@@ -144,7 +144,7 @@ namespace PrivaNia.Presentation
         {
             // The loop always runs for three stages. stageCaptures must hold at least three
             // sprites, or this throws.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoryData.StagesCount; i++)
             {
                 stagePreviews[i].sprite = stageCaptures[i];
             }

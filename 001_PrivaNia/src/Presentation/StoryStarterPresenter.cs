@@ -140,9 +140,9 @@ namespace PrivaNia.Presentation
             StoryTextOutput = new StoryText();
             // Each of the three stages gets room for four character ids.
             // phaseCharactersIdsPerStage must already hold at least three entries.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoryData.StagesCount; i++)
             {
-                StoryCharactersOutput.phaseCharactersIdsPerStage[i] = new int[4];
+                StoryCharactersOutput.phaseCharactersIdsPerStage[i] = new int[StoryData.CharacterSlotsCount];
             }
 
             // Finalize comes last, so every output above is already set when the view reads it.

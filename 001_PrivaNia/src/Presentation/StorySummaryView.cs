@@ -15,12 +15,12 @@ namespace PrivaNia.Presentation
     public class StorySummaryView : View<StorySummaryPresenter, StorySummaryScreen, StorySummaryEndMessage>
     {
         [Header("Story Summary")]
-        [SerializeField] private Image[] stagePreviews = new Image[3];
-        [SerializeField] private Button[] stageEditButtons = new Button[3];
+        [SerializeField] private Image[] stagePreviews = new Image[StoryData.StagesCount];
+        [SerializeField] private Button[] stageEditButtons = new Button[StoryData.StagesCount];
         [SerializeField] private Button continueButton;
         [SerializeField] private Button exitButton;
         [SerializeField] private TMP_Text storyNameText;
-        [SerializeField] private StoryCharacterElement[] characterSlots = new StoryCharacterElement[4];
+        [SerializeField] private StoryCharacterElement[] characterSlots = new StoryCharacterElement[StoryData.CharacterSlotsCount];
         [SerializeField] private StorySummaryPopupsController storySummaryPopupsController;
         [SerializeField] private StageDetailsPopUp stageDetailsPopUp;
         
@@ -136,7 +136,7 @@ namespace PrivaNia.Presentation
         /// </summary>
         public void SetStagesPreviews(Sprite[] stageCaptures, int stageBeingEditedIndex)
         {
-            for (var i = 0; i < 3; i++)
+            for (var i = 0; i < StoryData.StagesCount; i++)
             {
                 var isEditableStage = i < stageBeingEditedIndex;
                 
