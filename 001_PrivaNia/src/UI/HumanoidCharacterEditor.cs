@@ -232,10 +232,10 @@ namespace PrivaNia.UI
 
 		private void ColorizeItems( List<CharacterItemData> items, RectTransform targetContainer)
 		{
-			// Hair colour comes from set-up 0 and primary colour from set-up 2; both must already
+			// Skin colour comes from set-up 0 and hair colour from set-up 2; both must already
 			// have a value.
-			Color hairColor = SetUpsPerCategory[0].itemColor.Value;
-			Color primaryColor = SetUpsPerCategory[2].itemColor.Value;
+			Color skinColor = SetUpsPerCategory[0].itemColor.Value;
+			Color hairColor = SetUpsPerCategory[2].itemColor.Value;
 
 			ReplaceSpriteColors[] replacers = GetCorrespondingColorReplacers( targetContainer );
 			itemSelectorMenu.GetCurrentPageDisplayRange( out int firstIndex, out int maxAmountToDraw);
@@ -258,7 +258,7 @@ namespace PrivaNia.UI
 				// the previous item's.
 				replacers[displayedItem].ResetCachedMaterials();
 				replacers[displayedItem].SetMask( mask );
-				replacers[displayedItem].ReplaceColors( hairColor, primaryColor );
+				replacers[displayedItem].ReplaceColors( skinColor, hairColor );
 			}
 		}
 
