@@ -100,7 +100,7 @@ namespace PrivaNia.UI
 			{
 				// Index 3 is taken as the Body set-up; an unknown saved id falls back to the first
 				// body.
-				var bodySetUp = availableBodies.Find( b => b.id == SetUpsPerCategory[3].itemId );
+				var bodySetUp = availableBodies.Find( b => b.id == SetUpsPerCategory[(int)HumanoidEditorCategory.Body].itemId );
 				if (bodySetUp == null)
 				{
 					bodySetUp = availableBodies[0];
@@ -234,8 +234,8 @@ namespace PrivaNia.UI
 		{
 			// Skin colour comes from set-up 0 and hair colour from set-up 2; both must already
 			// have a value.
-			Color skinColor = SetUpsPerCategory[0].itemColor.Value;
-			Color hairColor = SetUpsPerCategory[2].itemColor.Value;
+			Color skinColor = SetUpsPerCategory[(int)HumanoidEditorCategory.Skin].itemColor.Value;
+			Color hairColor = SetUpsPerCategory[(int)HumanoidEditorCategory.Head].itemColor.Value;
 
 			ReplaceSpriteColors[] replacers = GetCorrespondingColorReplacers( targetContainer );
 			itemSelectorMenu.GetCurrentPageDisplayRange( out int firstIndex, out int maxAmountToDraw);
