@@ -20,8 +20,8 @@ namespace PrivaNia.UI
         /// Button i selects expression index i; the outline array must line up with it, since both
         /// are indexed by that number.
         /// </summary>
-        [SerializeField] private UnityEngine.UI.Button[] expressionButtons = new UnityEngine.UI.Button[6];
-        [SerializeField] private UnityEngine.UI.Outline[] expressionButtonsOutlines = new UnityEngine.UI.Outline[6];
+        [SerializeField] private UnityEngine.UI.Button[] expressionButtons = new UnityEngine.UI.Button[(int)CharacterExpression.COUNT];
+        [SerializeField] private UnityEngine.UI.Outline[] expressionButtonsOutlines = new UnityEngine.UI.Outline[(int)CharacterExpression.COUNT];
         [SerializeField] private GameObject[] expressionPanelArrows;
         [SerializeField] private UnityEngine.UI.Button dismissButton;
         
