@@ -218,7 +218,7 @@ namespace PrivaNia.UI
                     // Abstract bodies have no expressions, so they get None and the slot hides its
                     // change-expression button.
                     CharacterExpression expression = charactersData[i].bodyType != BodyType.Abstract
-                        ? (CharacterExpression)charactersData[i].Expressions[stageIndex]
+                        ? charactersData[i].Expressions[stageIndex]
                         : CharacterExpression.None;
                     bool isVisible = !charactersData[i].IsHidden[stageIndex];
                     
