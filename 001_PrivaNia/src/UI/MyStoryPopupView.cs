@@ -12,11 +12,11 @@ namespace PrivaNia.UI
     public class MyStoryPopupView : MonoBehaviour
     {
         [Header("UI References")]
-        [SerializeField] private TMP_InputField[] storyInputFields = new TMP_InputField[3];
-        [SerializeField] private TMP_Text[] storyStageTitleTexts = new TMP_Text[3];
-        [SerializeField] private TMP_Text[] storyPlaceholderTexts = new TMP_Text[3];
-        [SerializeField] private Toggle[] stageTabToggles = new Toggle[3];
-        [SerializeField] private TabModifier[] tabModifiers = new TabModifier[3];
+        [SerializeField] private TMP_InputField[] storyInputFields = new TMP_InputField[StoryData.StagesCount];
+        [SerializeField] private TMP_Text[] storyStageTitleTexts = new TMP_Text[StoryData.StagesCount];
+        [SerializeField] private TMP_Text[] storyPlaceholderTexts = new TMP_Text[StoryData.StagesCount];
+        [SerializeField] private Toggle[] stageTabToggles = new Toggle[StoryData.StagesCount];
+        [SerializeField] private TabModifier[] tabModifiers = new TabModifier[StoryData.StagesCount];
         [SerializeField] private GameObject[] tabPanels = new GameObject[4];
 
         [SerializeField] private Transform wordListContainer;
@@ -73,9 +73,9 @@ namespace PrivaNia.UI
         public void SetUpTextsFields(string[] storyTexts, int stageBeingEditedIndex, int lastCompletedStageIndex)
         {
             // Each input field is indexed by stage, so exactly three texts are required.
-            if (storyTexts.Length != 3)
+            if (storyTexts.Length != StoryData.StagesCount)
             {
-                Debug.LogError($"The array of texts must have a length of {3}.", gameObject);
+                Debug.LogError($"The array of texts must have a length of {StoryData.StagesCount}.", gameObject);
                 return;
             }
 
