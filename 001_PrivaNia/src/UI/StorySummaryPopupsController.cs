@@ -15,9 +15,9 @@ namespace PrivaNia.UI
 		[Header("UI References")]
 
 		[SerializeField]
-		private Button[] stageDetailsButtons = new Button[3];
+		private Button[] stageDetailsButtons = new Button[StoryData.StagesCount];
 		[SerializeField]
-		private MouseCursorChanger[] mouseCursorChanger = new MouseCursorChanger[3];
+		private MouseCursorChanger[] mouseCursorChanger = new MouseCursorChanger[StoryData.StagesCount];
 
 		private StageDetailsPopUp storyDetailsPopUp;
 
@@ -39,7 +39,7 @@ namespace PrivaNia.UI
 
 			// Assumes exactly three buttons and cursor changers; stages after
 			// lastCompletedStageIndex stay disabled, and a negative index disables all three.
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < StoryData.StagesCount; i++)
 			{
 				bool isButtonEnabled = (i <= lastCompletedStageIndex);
 
