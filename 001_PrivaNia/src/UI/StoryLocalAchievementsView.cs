@@ -28,7 +28,7 @@ namespace PrivaNia.UI
 			for (int i = 0; i < localAchievementsStatusData.data.unlocked.Length; i++)
 			{
 				bool value = localAchievementsStatusData.data.unlocked[i];
-				ChangeStartStateFromStep(i / 3, i % 3, value);
+				ChangeStartStateFromStep(i / StoryData.LocalAchievementsPerStage, i % StoryData.LocalAchievementsPerStage, value);
 			}
 		}
 
