@@ -27,8 +27,7 @@ namespace PrivaNia.UI
 			// Unlocked flags are laid out three per step: index 4 maps to step 1, star 1.
 			for (int i = 0; i < localAchievementsStatusData.data.unlocked.Length; i++)
 			{
-				bool value = localAchievementsStatusData.data.unlocked[i];
-				ChangeStartStateFromStep(i / StoryData.LocalAchievementsPerStage, i % StoryData.LocalAchievementsPerStage, value);
+				ChangeStartStateFromStep(i / StoryData.LocalAchievementsPerStage, i % StoryData.LocalAchievementsPerStage, localAchievementsStatusData.data.unlocked[i]);
 			}
 		}
 
