@@ -102,7 +102,7 @@ namespace PrivaNia.CharacterExportTool
         {
             storyCharacters = characterData.data.addedCharacters;
             // Fixed four slots; storyCharacters longer than four would overflow this array.
-            spawnedCharacters = new GameObject[4];
+            spawnedCharacters = new GameObject[StoryData.CharacterSlotsCount];
             for (int i = 0; i < storyCharacters.Length; i++)
             {
                 if (storyCharacters[i] != null)
