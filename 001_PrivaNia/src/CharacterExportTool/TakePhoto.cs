@@ -84,11 +84,11 @@ namespace PrivaNia.CharacterExportTool
         public void Save(Texture2D textureToSave, string fileName)
         {
             // Encode before destroying, since the texture's pixels are gone after Destroy.
-            byte[] imgXY = textureToSave.EncodeToPNG();
+            byte[] encodedPng = textureToSave.EncodeToPNG();
             Destroy(textureToSave);
 
             fileName = fileName + ".png";
-            contentExporter.ExportCharacterImage(imgXY, fileName);
+            contentExporter.ExportCharacterImage(encodedPng, fileName);
             
         }
 
