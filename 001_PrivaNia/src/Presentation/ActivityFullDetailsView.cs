@@ -141,7 +141,7 @@ namespace PrivaNia.Presentation
 					journalData.Steps[i] = toggles[i].isOn;
 				}
 
-				TMP_InputField[] inputFields = journalView.GetInputFieldsTexts();
+				TMP_InputField[] inputFields = journalView.GetInputFields();
 				if(journalData.DifficultyExperience == null || journalData.DifficultyExperience.Length == 0)
 				{
 					journalData.DifficultyExperience = new string[inputFields.Length];

@@ -58,7 +58,7 @@ namespace PrivaNia.UI
             return stepsToggles;
         }
 
-        public TMP_InputField[] GetInputFieldsTexts()
+        public TMP_InputField[] GetInputFields()
         {
             return difficultyExperienceInputFields;
         }
