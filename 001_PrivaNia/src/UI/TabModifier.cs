@@ -33,9 +33,9 @@ namespace PrivaNia.UI
             toggle.onValueChanged.RemoveListener(ToggleOnOff);
         }
 
-        private void ToggleOnOff(bool toggle)
+        private void ToggleOnOff(bool isOn)
         {
-            if (toggle)
+            if (isOn)
             {
                 TurnOn();
             }
