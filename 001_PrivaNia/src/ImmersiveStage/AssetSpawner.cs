@@ -152,12 +152,12 @@ namespace PrivaNia.ImmersiveStage
             characterData.IsHidden[stageIndex] = !spriteTransformer.gameObject.activeSelf;
         }
 
-        private void SaveBasicObjectTransformations(StageElement stgaeElement, SpriteTransformer spriteTransformer)
+        private void SaveBasicObjectTransformations(StageElement stageElement, SpriteTransformer spriteTransformer)
         {
-            stgaeElement.Position = spriteTransformer.GetLocalPosition();
-            stgaeElement.Rotation = spriteTransformer.GetLocalRotation();
-            stgaeElement.ScaleFactor = spriteTransformer.GetScaleFactor();
-            stgaeElement.Flipped = spriteTransformer.IsFlipped();
+            stageElement.Position = spriteTransformer.GetLocalPosition();
+            stageElement.Rotation = spriteTransformer.GetLocalRotation();
+            stageElement.ScaleFactor = spriteTransformer.GetScaleFactor();
+            stageElement.Flipped = spriteTransformer.IsFlipped();
         }
 
         private void SaveHumanoidTransformations(CharacterData characterData, SpriteTransformer spriteTransformer, int stageIndex)
