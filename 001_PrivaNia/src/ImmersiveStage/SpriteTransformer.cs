@@ -237,7 +237,7 @@ namespace PrivaNia.ImmersiveStage
             Debug.DrawLine(Camera.main.ScreenToWorldPoint(Input.mousePosition), transform.position, Color.red);
             Debug.DrawLine(Camera.main.ScreenToWorldPoint(startRotPos), transform.position, Color.green);
 
-            float angle = Vector2.SignedAngle((Vector2)(Camera.main.ScreenToWorldPoint(startRotPos) - pivot), (Vector2)(Camera.main.ScreenToWorldPoint(Input.mousePosition) - pivot));
+            float angle = Vector2.SignedAngle(Camera.main.ScreenToWorldPoint(startRotPos) - pivot, Camera.main.ScreenToWorldPoint(Input.mousePosition) - pivot);
 
             float deltaAngle = offset + angle - transform.eulerAngles.z;
 
