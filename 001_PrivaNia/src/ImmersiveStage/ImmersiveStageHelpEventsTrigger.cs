@@ -49,7 +49,7 @@ namespace PrivaNia.ImmersiveStage {
                 stageElements = new List<StageElement>();
 
                 // Gathers objects from all three stages so any of them counts when named.
-                for (int i = 0; i < 3; i++) {
+                for (int i = 0; i < StoryData.StagesCount; i++) {
                     if (elements != null && elements.elementsPerStage != null && elements.elementsPerStage[i] != null && elements.elementsPerStage[i].Count > 0) {
                         stageElements.AddRange(elements.elementsPerStage[i]);
                     }

@@ -8,6 +8,6 @@ namespace PrivaNia.ImmersiveStage
         /// <summary>
         /// Defaults to three slots, one placeholder text per stage.
         /// </summary>
-        public TextAsset[] stagePlaceholderTexts = new TextAsset[3];
+        public TextAsset[] stagePlaceholderTexts = new TextAsset[StoryData.StagesCount];
     }
 }
