@@ -40,7 +40,7 @@ namespace PrivaNia.ImmersiveStage {
             // Properties are reset on every construction, before this stage sets its own.
             SingletonMonoBehaviour<StoryEventsManager>.Instance.AchievementManager.ResetProperties();
 
-            int value = characters.addedCharacters.Count(x => x != null);
+            int charactersCount = characters.addedCharacters.Count(x => x != null);
             storyCharacters = characters.addedCharacters;
 
             if (storyEdition != null) {
@@ -62,7 +62,7 @@ namespace PrivaNia.ImmersiveStage {
                         SingletonMonoBehaviour<StoryEventsManager>.Instance.AchievementManager.GetProperty("EnterImmersiveStageStage1").Value = 1;
                         // Stage 1 sets the baseline that stages 2 and 3 compare their character
                         // count against.
-                        savedCharactersCount = value;
+                        savedCharactersCount = charactersCount;
                         expressionsTotalValue = -1;
                         break;
 
@@ -70,11 +70,11 @@ namespace PrivaNia.ImmersiveStage {
 
                         SingletonMonoBehaviour<StoryEventsManager>.Instance.AchievementManager.GetProperty("EnterImmersiveStageStage2").Value = 1;
                         if (savedCharactersCount != -1) {
-                            if (value != savedCharactersCount) {
+                            if (charactersCount != savedCharactersCount) {
                                 SingletonMonoBehaviour<StoryEventsManager>.Instance.AchievementManager.GetProperty("ChangeCharacters").Value = 1;
                             }
                         }
-                        savedCharactersCount = value;
+                        savedCharactersCount = charactersCount;
 
                         if (elements.elementsPerStage[1] != null && elements.elementsPerStage[1].Count > 0) {
                             SingletonMonoBehaviour<StoryEventsManager>.Instance.AchievementManager.GetProperty("ChangeObjects").Value = 1;
@@ -92,11 +92,11 @@ namespace PrivaNia.ImmersiveStage {
 
                         SingletonMonoBehaviour<StoryEventsManager>.Instance.AchievementManager.GetProperty("EnterImmersiveStageStage3").Value = 1;
                         if (savedCharactersCount != -1) {
-                            if (value != savedCharactersCount) {
+                            if (charactersCount != savedCharactersCount) {
                                 SingletonMonoBehaviour<StoryEventsManager>.Instance.AchievementManager.GetProperty("ChangeCharacters").Value = 1;
                             }
                         }
-                        savedCharactersCount = value;
+                        savedCharactersCount = charactersCount;
 
                         if (elements.elementsPerStage[2] != null && elements.elementsPerStage[2].Count > 0) {
                             SingletonMonoBehaviour<StoryEventsManager>.Instance.AchievementManager.GetProperty("ChangeObjects").Value = 1;
