@@ -100,72 +100,72 @@ namespace PrivaNia.ImmersiveStage
             var scaleFactorY = transform.lossyScale.y;
             var imageHeight = frameHeight * ppu / scaleFactorY;
 
-            float dxPixels;
-            float dyPixels;
+            float scaleX;
+            float scaleY;
 
             // TopRight anchors on the bottom-left corner. The negated terms in the other branches
             // measure from the right or top edge instead. Any other value, including TopLeft,
             // anchors on the bottom-right corner.
             if (controlPosition == SpriteControlPosition.TopRight)
             {
-                dxPixels = ppu * (cursorX - (middleX - imageWidth * scaleFactorX
+                scaleX = ppu * (cursorX - (middleX - imageWidth * scaleFactorX
                     / 2f / ppu)) / imageWidth;
-                dyPixels = ppu * (cursorY - (middleY - imageHeight * scaleFactorY
+                scaleY = ppu * (cursorY - (middleY - imageHeight * scaleFactorY
                     / 2f / ppu)) / imageHeight;
             }
             else if (controlPosition == SpriteControlPosition.BottomRight)
             {
-                dxPixels = ppu * (cursorX - (middleX - imageWidth * scaleFactorX
+                scaleX = ppu * (cursorX - (middleX - imageWidth * scaleFactorX
                     / 2f / ppu)) / imageWidth;
-                dyPixels = ppu * (-cursorY - (-middleY - imageHeight * scaleFactorY
+                scaleY = ppu * (-cursorY - (-middleY - imageHeight * scaleFactorY
                     / 2f / ppu)) / imageHeight;
             }
             else if (controlPosition == SpriteControlPosition.BottomLeft)
             {
-                dxPixels = ppu * (-cursorX - (-middleX - imageWidth * scaleFactorX
+                scaleX = ppu * (-cursorX - (-middleX - imageWidth * scaleFactorX
                     / 2f / ppu)) / imageWidth;
-                dyPixels = ppu * (-cursorY - (-middleY - imageHeight * scaleFactorY
+                scaleY = ppu * (-cursorY - (-middleY - imageHeight * scaleFactorY
                     / 2f / ppu)) / imageHeight;
             }
             else
             {
-                dxPixels = ppu * (-cursorX - (-middleX - imageWidth * scaleFactorX
+                scaleX = ppu * (-cursorX - (-middleX - imageWidth * scaleFactorX
                     / 2f / ppu)) / imageWidth;
-                dyPixels = ppu * (cursorY - (middleY - imageHeight * scaleFactorY
+                scaleY = ppu * (cursorY - (middleY - imageHeight * scaleFactorY
                     / 2f / ppu)) / imageHeight;
             }
 
             // Each axis is kept within [min, max], and a max of 0 turns the upper limit off. The
             // lower clamp keeps both values positive, so the flip sign below is the only source of
             // a negative x.
-            if (dxPixels < minScaleX)
+            if (scaleX < minScaleX)
             {
-                dxPixels = minScaleX;
+                scaleX = minScaleX;
             }
-            if (dyPixels < minScaleY)
+            if (scaleY < minScaleY)
             {
-                dyPixels = minScaleY;
+                scaleY = minScaleY;
             }
-            if (dxPixels > maxScaleX && maxScaleX != 0f)
+            if (scaleX > maxScaleX && maxScaleX != 0f)
             {
-                dxPixels = maxScaleX;
+                scaleX = maxScaleX;
             }
-            if (dyPixels > maxScaleY && maxScaleY != 0f)
+            if (scaleY > maxScaleY && maxScaleY != 0f)
             {
-                dyPixels = maxScaleY;
+                scaleY = maxScaleY;
             }
 
             // Keeps the x/y ratio captured in Awake by raising the smaller side. With aspectRatio
-            // 2, dx 1 and dy 0.8, dx becomes 1.6. This runs after the clamps, so one axis can end
+            // 2, scaleX 1 and scaleY 0.8, scaleX becomes 1.6. This runs after the clamps, so one axis can end
             // above its max.
-            if (dxPixels / dyPixels < aspectRatio) dxPixels = aspectRatio * dyPixels;
-            else dyPixels = dxPixels / aspectRatio;
+            if (scaleX / scaleY < aspectRatio) scaleX = aspectRatio * scaleY;
+            else scaleY = scaleX / aspectRatio;
 
             // The flip lives in the sign of x scale, so resizing a flipped piece keeps it
             // mirrored.
-            if (flipped) dxPixels = -dxPixels;
+            if (flipped) scaleX = -scaleX;
 
-            transform.localScale = new Vector3(dxPixels, dyPixels, transform.localScale.z);
+            transform.localScale = new Vector3(scaleX, scaleY, transform.localScale.z);
         }
 
         /// <summary>
