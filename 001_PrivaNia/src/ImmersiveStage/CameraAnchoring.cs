@@ -57,9 +57,7 @@ namespace PrivaNia.ImmersiveStage
 
             // Gives 0 at the left limit and 1 at the right; if maxX is not above minX the view is
             // wider than the backdrop and the right clamp wins.
-            float miniMapValue = Mathf.InverseLerp(minX, maxX, transform.position.x);
-
-            miniMap.value = miniMapValue;
+            miniMap.value = Mathf.InverseLerp(minX, maxX, transform.position.x);
         }
 
         public float GetCameraMinPos()

@@ -125,9 +125,7 @@ namespace PrivaNia.ImmersiveStage
 		/// </summary>
 		private void OnSelectedCharacterMovementUpdate()
 		{
-			bool characterDragged = spriteSelector.CharacterDragged();
-
-			cameraMovement.DetermineAutoScroll(characterDragged);
+			cameraMovement.DetermineAutoScroll(spriteSelector.CharacterDragged());
 		}
 	}
 }

@@ -147,8 +147,7 @@ namespace PrivaNia.ImmersiveStage
 
         public void ShowAt(string word, float x, float y, float z)
         {
-            Vector3 position = new Vector3(x, y, z);
-            ShowAt(word, position);
+            ShowAt(word, new Vector3(x, y, z));
         }
 
         private IEnumerator WordFadeRoutine(float duration)
