@@ -753,15 +753,15 @@ namespace PrivaNia.DataHandling
             // Stages that are missing get the id -1. For example, a story with two phases gets the
             // ids [a, b, -1], a lastCompletedStageIndex of 1 and a completed value of false. A
             // story with no phases has a lastCompletedStageIndex of -1.
-            int[] storyStages = new int[3];
+            int[] storyStages = new int[StoryData.StagesCount];
             int indexLastPhase = (stagesData != null) ? stagesData.Count - 1 : -1;
-            bool storyCompleted = (stagesData != null) && stagesData.Count == 3;
+            bool storyCompleted = (stagesData != null) && stagesData.Count == StoryData.StagesCount;
             bool charactersExist = storyCharacters != null;
             bool objectivesExist = storyObjectives != null;
             bool thumbnailExists = !string.IsNullOrEmpty(story.thumbnail_url);
             bool thumbnailFetched = !thumbnailExists;
 
-            for (int j = 0; j < 3; j++)
+            for (int j = 0; j < StoryData.StagesCount; j++)
             {
                 storyStages[j] = stagesData != null && j < stagesData.Count ? stagesData[j].id : -1;
             }
@@ -838,7 +838,7 @@ namespace PrivaNia.DataHandling
 
             if (storyCharacters.Count > 0)
             {
-                CharacterData[] addedCharacters = new CharacterData[4];
+                CharacterData[] addedCharacters = new CharacterData[StoryData.CharacterSlotsCount];
                 int charactersFetchedCount = 0;
                 for (int i = 0; i < storyCharacters.Count; i++)
                 {
