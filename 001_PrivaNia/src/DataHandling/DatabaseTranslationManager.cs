@@ -286,8 +286,7 @@ namespace PrivaNia.DataHandling
                 // humanoid body types.
                 if (characterData.bodyType != BodyType.Abstract)
                 {
-                    int expressionId = expressionsDatabaseProxy.GetDatabaseIdFromAppId((int)characterData.Expressions[stageIndex]);
-                    phaseCharacter.expression_id = expressionId;
+                    phaseCharacter.expression_id = expressionsDatabaseProxy.GetDatabaseIdFromAppId((int)characterData.Expressions[stageIndex]);
                 }
 
                 // Hand and foot targets are only written when present. Absent ones keep the
@@ -707,7 +706,7 @@ namespace PrivaNia.DataHandling
             string storyText,
             float stagePosX)
         {
-            PhaseRequest phaseRequest = new PhaseRequest
+            return new PhaseRequest
             {
                 story_id = storyId,
                 stage_id = scenariosDatabaseProxy.GetDatabaseIdFromAppId(scenario.ObjectId),
@@ -723,8 +722,6 @@ namespace PrivaNia.DataHandling
                 assets = GetPhaseAssetsForStage(stageElements),
                 characters = GetPhaseCharactersForStage(addedCharacters, storyCharactersIds, phaseCharactersIds, stageIndex)
             };
-
-            return phaseRequest;
         }
 
         /// <summary>
@@ -736,8 +733,7 @@ namespace PrivaNia.DataHandling
         {
             // Translate objective id...
             // We need to request objectives using their ID in the backend.
-            int objectiveId = localAchievementsDatabaseProxy.GetDatabaseIdFromAppId(localAchievementIndex);
-            return objectiveId;
+            return localAchievementsDatabaseProxy.GetDatabaseIdFromAppId(localAchievementIndex);
         }
 
         /// <summary>
