@@ -61,11 +61,11 @@ namespace PrivaNia.DataHandling.Offline
             byte[] file = null;
             // Resolves to streamingAssets/Standalone/subPath/name.ext, for example
             // scenarios/forest.png, and returns null when the file is absent.
-            string scenarioTexturePath = Path.Combine(Application.streamingAssetsPath, StandaloneFolderName, subPath, textureName + "." + extension);
-            Debug.Log(scenarioTexturePath);
-            if (File.Exists(scenarioTexturePath))
+            string texturePath = Path.Combine(Application.streamingAssetsPath, StandaloneFolderName, subPath, textureName + "." + extension);
+            Debug.Log(texturePath);
+            if (File.Exists(texturePath))
             {
-                file = File.ReadAllBytes(scenarioTexturePath);
+                file = File.ReadAllBytes(texturePath);
             }
             return file;
         }
