@@ -286,8 +286,7 @@ namespace PrivaNia.DataHandling
                 // humanoid body types.
                 if (characterData.bodyType != BodyType.Abstract)
                 {
-                    int expressionId = expressionsDatabaseProxy.GetDatabaseIdFromAppId((int)characterData.Expressions[stageIndex]);
-                    phaseCharacter.expression_id = expressionId;
+                    phaseCharacter.expression_id = expressionsDatabaseProxy.GetDatabaseIdFromAppId((int)characterData.Expressions[stageIndex]);
                 }
 
                 // Hand and foot targets are only written when present. Absent ones keep the
@@ -707,7 +706,7 @@ namespace PrivaNia.DataHandling
             string storyText,
             float stagePosX)
         {
-            PhaseRequest phaseRequest = new PhaseRequest
+            return new PhaseRequest
             {
                 story_id = storyId,
                 stage_id = scenariosDatabaseProxy.GetDatabaseIdFromAppId(scenario.ObjectId),
@@ -723,8 +722,6 @@ namespace PrivaNia.DataHandling
                 assets = GetPhaseAssetsForStage(stageElements),
                 characters = GetPhaseCharactersForStage(addedCharacters, storyCharactersIds, phaseCharactersIds, stageIndex)
             };
-
-            return phaseRequest;
         }
 
         /// <summary>
@@ -736,8 +733,7 @@ namespace PrivaNia.DataHandling
         {
             // Translate objective id...
             // We need to request objectives using their ID in the backend.
-            int objectiveId = localAchievementsDatabaseProxy.GetDatabaseIdFromAppId(localAchievementIndex);
-            return objectiveId;
+            return localAchievementsDatabaseProxy.GetDatabaseIdFromAppId(localAchievementIndex);
         }
 
         /// <summary>
@@ -753,15 +749,15 @@ namespace PrivaNia.DataHandling
             // Stages that are missing get the id -1. For example, a story with two phases gets the
             // ids [a, b, -1], a lastCompletedStageIndex of 1 and a completed value of false. A
             // story with no phases has a lastCompletedStageIndex of -1.
-            int[] storyStages = new int[3];
+            int[] storyStages = new int[StoryData.StagesCount];
             int indexLastPhase = (stagesData != null) ? stagesData.Count - 1 : -1;
-            bool storyCompleted = (stagesData != null) && stagesData.Count == 3;
+            bool storyCompleted = (stagesData != null) && stagesData.Count == StoryData.StagesCount;
             bool charactersExist = storyCharacters != null;
             bool objectivesExist = storyObjectives != null;
             bool thumbnailExists = !string.IsNullOrEmpty(story.thumbnail_url);
             bool thumbnailFetched = !thumbnailExists;
 
-            for (int j = 0; j < 3; j++)
+            for (int j = 0; j < StoryData.StagesCount; j++)
             {
                 storyStages[j] = stagesData != null && j < stagesData.Count ? stagesData[j].id : -1;
             }
@@ -838,7 +834,7 @@ namespace PrivaNia.DataHandling
 
             if (storyCharacters.Count > 0)
             {
-                CharacterData[] addedCharacters = new CharacterData[4];
+                CharacterData[] addedCharacters = new CharacterData[StoryData.CharacterSlotsCount];
                 int charactersFetchedCount = 0;
                 for (int i = 0; i < storyCharacters.Count; i++)
                 {
