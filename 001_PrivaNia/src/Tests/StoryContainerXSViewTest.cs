@@ -51,7 +51,7 @@ namespace PrivaNia.Tests
             // index as the star position within the current stage.
             starToggles.ForEach
             (
-                item => storyLocalAchievementsContainerXsView.ChangeStartStateFromStep
+                item => storyLocalAchievementsContainerXsView.ChangeStarStateFromStep
                 (
                     stage, 
                     item.transform.GetSiblingIndex(), 

@@ -27,11 +27,11 @@ namespace PrivaNia.UI
 			// Unlocked flags are laid out three per step: index 4 maps to step 1, star 1.
 			for (int i = 0; i < localAchievementsStatusData.data.unlocked.Length; i++)
 			{
-				ChangeStartStateFromStep(i / StoryData.LocalAchievementsPerStage, i % StoryData.LocalAchievementsPerStage, localAchievementsStatusData.data.unlocked[i]);
+				ChangeStarStateFromStep(i / StoryData.LocalAchievementsPerStage, i % StoryData.LocalAchievementsPerStage, localAchievementsStatusData.data.unlocked[i]);
 			}
 		}
 
-		public void ChangeStartStateFromStep(int indexStep, int indexStar, bool fill)
+		public void ChangeStarStateFromStep(int indexStep, int indexStar, bool fill)
 		{
 			// Flags beyond the configured steps are silently dropped.
 			if (indexStep >= 0 && indexStep < storyStructXsViews.Length)
