@@ -289,7 +289,7 @@ namespace PrivaNia.Presentation
         private void AddRightMenuButtonsListeners()
         {
             rightButton.onValueChanged.AddListener(OnToggleRightMenu);
-            myStoryPopupView.OnStoryTextUpated += OnUpdateStoryText;
+            myStoryPopupView.OnStoryTextUpdated += OnUpdateStoryText;
             characterSheetsButton.onClick.AddListener(OnSelectShowCharactersSheets);
             activityButton.onClick.AddListener(OnSelectShowActivity);
             achievementsButton.onClick.AddListener(OnSelectShowAchievements);
@@ -298,7 +298,7 @@ namespace PrivaNia.Presentation
         private void RemoveRightMenuButtonsListeners()
         {
             rightButton.onValueChanged.RemoveListener(OnToggleRightMenu);
-            myStoryPopupView.OnStoryTextUpated -= OnUpdateStoryText;
+            myStoryPopupView.OnStoryTextUpdated -= OnUpdateStoryText;
             characterSheetsButton.onClick.RemoveListener(OnSelectShowCharactersSheets);
             activityButton.onClick.RemoveListener(OnSelectShowActivity);
             achievementsButton.onClick.RemoveListener(OnSelectShowAchievements);

@@ -29,7 +29,7 @@ namespace PrivaNia.UI
         // is editable by him.
         private int stageBeingEditedIndex = -1;
 
-        public event Action<string> OnStoryTextUpated;
+        public event Action<string> OnStoryTextUpdated;
 
         private void Start()
         {
@@ -58,7 +58,7 @@ namespace PrivaNia.UI
         {
             // On value changed, this method is called sending
             // the new text to be show in the add/edit popup
-            OnStoryTextUpated?.Invoke(text);
+            OnStoryTextUpdated?.Invoke(text);
         }
 
         /**
