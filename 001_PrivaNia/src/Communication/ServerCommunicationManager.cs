@@ -23,7 +23,7 @@ namespace PrivaNia.Communication
         /// </summary>
         private RequestHelper GetStoryCharactersRequestHelper(string url, StoryCharacterRequest storyCharacterRequest, int storyId, string method = "POST")
         {
-             RequestHelper requestHTP = new RequestHelper();
+             RequestHelper requestHTTP = new RequestHelper();
             WWWForm bodyForm = new WWWForm();
 
             if (method != "POST")
@@ -100,9 +100,9 @@ namespace PrivaNia.Communication
             bodyForm.AddBinaryData("icon", storyCharacterRequest.icon, storyCharacterRequest.icon_file_name);
 
             //Set Request helper
-            requestHTP.Uri = url;
-            requestHTP.FormData = bodyForm;
-            return requestHTP;
+            requestHTTP.Uri = url;
+            requestHTTP.FormData = bodyForm;
+            return requestHTTP;
         }
         #endregion
 
@@ -113,14 +113,14 @@ namespace PrivaNia.Communication
         /// </summary>
         public void Register(string name, Action<UserRegisterResponse> output, Action<Exception> errorOutput)
         {
-            RequestHelper requestHTP = new RequestHelper
+            RequestHelper requestHTTP = new RequestHelper
             {
                 Uri = Endpoints.GetBasePath() + "/api/register",
                 BodyString = "{\"name\":" + HttpUtility.JavaScriptStringEncode(name, true) + "}",
                 Timeout = 10,
             };
 
-            RestClient.Post<UserRegisterResponse>(requestHTP).Then(res =>
+            RestClient.Post<UserRegisterResponse>(requestHTTP).Then(res =>
             {
                 // The token is stored before the caller is notified, so requests made from the
                 // output callback are already authorised.
@@ -145,7 +145,7 @@ namespace PrivaNia.Communication
                 name_code = nameCode,
             };
 
-            RequestHelper requestHTP = new RequestHelper
+            RequestHelper requestHTTP = new RequestHelper
             {
                 Uri = Endpoints.GetBasePath() + "/api/login",
                 IgnoreHttpException = true,
@@ -153,7 +153,7 @@ namespace PrivaNia.Communication
                 Timeout = 10,
             };
 
-            RestClient.Post(requestHTP, (err, res) =>
+            RestClient.Post(requestHTTP, (err, res) =>
             {
                 // Error treatment
                 if (err != null)
@@ -216,7 +216,7 @@ namespace PrivaNia.Communication
         {
             string requestParameter = "?filter_text=" + Uri.EscapeDataString(activityCode);
 
-            RequestHelper requestHTP = new RequestHelper
+            RequestHelper requestHTTP = new RequestHelper
             {
                 Uri = Endpoints.GetBasePath() + "/api/activities_search" + requestParameter,
                 IgnoreHttpException = true,
@@ -224,7 +224,7 @@ namespace PrivaNia.Communication
 
             // As in Login, HTTP errors come back as responses; statuses other than 200 and 406
             // are failed requests.
-            RestClient.Get(requestHTP, (err, res) =>
+            RestClient.Get(requestHTTP, (err, res) =>
             {
                 // Error treatment
                 if (err != null)
@@ -539,13 +539,13 @@ namespace PrivaNia.Communication
             requestData.AddField("phase_id", phaseId);
             // The image is always labelled image/png whatever bytes are passed.
             requestData.AddBinaryData("file", image, fileName, "image/png");
-            RequestHelper requestHTP = new RequestHelper
+            RequestHelper requestHTTP = new RequestHelper
             {
                 Uri = Endpoints.GetBasePath() + "/api/phase_images",
                 FormData = requestData
             };
 
-            RestClient.Post<PostPhaseImageResponse>(requestHTP).Then(res =>
+            RestClient.Post<PostPhaseImageResponse>(requestHTTP).Then(res =>
             {
                 output?.Invoke(res);
             }).Catch(err =>
@@ -561,13 +561,13 @@ namespace PrivaNia.Communication
             requestData.AddField("_method", "PUT");
             requestData.AddField("phase_id", phaseId);
             requestData.AddBinaryData("file", image, fileName, "image/png");
-            RequestHelper requestHTP = new RequestHelper
+            RequestHelper requestHTTP = new RequestHelper
             {
                 Uri = Endpoints.GetBasePath() + $"/api/phase_images/{phaseImageId}",
                 FormData = requestData
             };
 
-            RestClient.Post<PutPhaseImageResponse>(requestHTP).Then(res =>
+            RestClient.Post<PutPhaseImageResponse>(requestHTTP).Then(res =>
             {
                 output?.Invoke(res);
             }).Catch(err =>
