@@ -89,7 +89,7 @@ namespace PrivaNia.Presentation
             newItemButton.onClick.AddListener(OnSelectNewItemInfo);
 
             elementsMenu.OnSelectionChanged += OnSelectElement;
-            elementCategoriesButtonsGroup.OnSelectionChanged += OnChangeElementCatagory;
+            elementCategoriesButtonsGroup.OnSelectionChanged += OnChangeElementCategory;
         }
 
         protected override void OnDestruction()
@@ -100,7 +100,7 @@ namespace PrivaNia.Presentation
             newItemButton.onClick.RemoveListener(OnSelectNewItemInfo);
 
             elementsMenu.OnSelectionChanged -= OnSelectElement;
-            elementCategoriesButtonsGroup.OnSelectionChanged -= OnChangeElementCatagory;
+            elementCategoriesButtonsGroup.OnSelectionChanged -= OnChangeElementCategory;
         }
 
 
@@ -125,7 +125,7 @@ namespace PrivaNia.Presentation
             OnElementSelectionConfirmed?.Invoke(elementsMenu.CurrentSelection as ElementItemData);
         }
 
-        private void OnChangeElementCatagory(int typeIndex)
+        private void OnChangeElementCategory(int typeIndex)
         {
             // The button group's index is cast straight to ElementCategory, so button order must
             // match the enum values.
