@@ -294,7 +294,7 @@ namespace PrivaNia.Presentation
         {
             // Transformations are saved before any output is built, so the captured positions
             // belong to the current stage.
-            view.SaveAssetsTranformations(storyEdition.stageBeingEditedIndex);
+            view.SaveAssetsTransformations(storyEdition.stageBeingEditedIndex);
             // Assets queued by character removal and clean-up are released here, just before the
             // data leaves this screen.
             removedAssetsReleaser.ReleaseRemovedAssets();

@@ -504,7 +504,7 @@ namespace PrivaNia.Presentation
 
         public void DisableFinishButton() => finishButton.interactable = false;
 
-        public void SaveAssetsTranformations(int stageIndex) => assetSpawner.SaveStageAssetsTransformations(stageIndex);
+        public void SaveAssetsTransformations(int stageIndex) => assetSpawner.SaveStageAssetsTransformations(stageIndex);
 
         public void RemoveCharacterFromStage(CharacterData characterData, int slotIndex)
         {
