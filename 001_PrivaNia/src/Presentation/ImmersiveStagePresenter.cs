@@ -529,7 +529,7 @@ namespace PrivaNia.Presentation
         {
             // On return, the story edition moves on by one completed stage, capped at stage index
             // 2: lastCompletedStageIndex 0 becomes 1, and 2 stays 2.
-            var newLastCompletedStageIndex = Math.Min(storyEdition.lastCompletedStageIndex + 1, 2);
+            var nextStageIndex = Math.Min(storyEdition.lastCompletedStageIndex + 1, 2);
 
             // Return discards this session's edits by handing back the input objects unchanged,
             // except that addedCharacters here is the original array, not the clones edited in
@@ -539,7 +539,7 @@ namespace PrivaNia.Presentation
             StageElementsOutput = stageElements;
             StoryTextOutput = storyText;
 
-            WriteStoryEditionOutput(newLastCompletedStageIndex);
+            WriteStoryEditionOutput(nextStageIndex);
 
             // Slots may be null after a removal, so only present characters have their
             // transformations for the edited stage reset; a stage saved before keeps its saved
