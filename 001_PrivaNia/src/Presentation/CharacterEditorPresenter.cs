@@ -398,7 +398,7 @@ namespace PrivaNia.Presentation
         {
             // One set-up per humanoid category. For a new character the array stays all null, and
             // the view receives it that way.
-            CharacterEditorItemSetUp[] currentSetUps = new CharacterEditorItemSetUp[5];
+            CharacterEditorItemSetUp[] currentSetUps = new CharacterEditorItemSetUp[(int)HumanoidEditorCategory.COUNT];
 
             CharacterData characterModified = addedCharacters[characterToAddIndex];
 

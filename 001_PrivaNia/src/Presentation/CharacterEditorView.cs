@@ -104,7 +104,7 @@ namespace PrivaNia.Presentation
 
             // Goes over the first four BodyType values by their numeric value; Abstract has no
             // humanoid parts and is skipped, so the dictionaries never hold a key for it.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < (int)BodyType.COUNT; i++)
             {
                 var bodyType = (BodyType)i;
 
