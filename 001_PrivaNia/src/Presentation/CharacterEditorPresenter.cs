@@ -588,8 +588,8 @@ namespace PrivaNia.Presentation
             List<CharacterItemData> headItems = humanoidCategoriesData[HumanoidEditorCategory.Head],
                 faceItems = humanoidCategoriesData[HumanoidEditorCategory.Face], bodyItems = humanoidCategoriesData[HumanoidEditorCategory.Body], 
                 expressionItems = humanoidCategoriesData[HumanoidEditorCategory.Expression];
-            int headId = itemSetUps[2].itemId, faceId = itemSetUps[1].itemId,
-                bodyId = itemSetUps[3].itemId, expressionId = itemSetUps[4].itemId;
+            int headId = itemSetUps[(int)HumanoidEditorCategory.Head].itemId, faceId = itemSetUps[(int)HumanoidEditorCategory.Face].itemId,
+                bodyId = itemSetUps[(int)HumanoidEditorCategory.Body].itemId, expressionId = itemSetUps[(int)HumanoidEditorCategory.Expression].itemId;
 
             characterModified.fullBodySprite = characterPreviews.fullBodySprite;
             characterModified.thumbnailSprite = characterPreviews.thumbnailSprite;
@@ -658,8 +658,8 @@ namespace PrivaNia.Presentation
             }
             #endregion
 
-            characterModified.skinColor = itemSetUps[0].itemColor.Value;
-            characterModified.hairColor = itemSetUps[2].itemColor.Value;
+            characterModified.skinColor = itemSetUps[(int)HumanoidEditorCategory.Skin].itemColor.Value;
+            characterModified.hairColor = itemSetUps[(int)HumanoidEditorCategory.Head].itemColor.Value;
 
             // WriteOutput must run before SaveStoryCharacter, because the save callback writes the
             // new database id into StoryCharactersOutput, which WriteOutput creates.
