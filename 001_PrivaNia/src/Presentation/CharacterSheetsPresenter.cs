@@ -85,7 +85,7 @@ namespace PrivaNia.Presentation
             bool hasMadeChanges = false;
 
             // Compares exactly four slots, so both arrays must have at least four entries.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < StoryData.CharacterSlotsCount; i++)
             {
                 if (storyCharacters.addedCharacters[i] != null && charactersToEdit[i] != null && !storyCharacters.addedCharacters[i].sheetData.Equals(charactersToEdit[i].sheetData))
                 {
@@ -119,7 +119,7 @@ namespace PrivaNia.Presentation
                     {
                         // The count is incremented inside the async success callback; if a save
                         // fails, the count never reaches 4 and onAllUpdated is not called.
-                        if (++charactersUpdatedCount == 4)
+                        if (++charactersUpdatedCount == StoryData.CharacterSlotsCount)
                         {
                             view.HideLoading();
                             onAllUpdated?.Invoke();
@@ -132,7 +132,7 @@ namespace PrivaNia.Presentation
                 }
                 else
                 {
-                    if (++charactersUpdatedCount == 4)
+                    if (++charactersUpdatedCount == StoryData.CharacterSlotsCount)
                     {
                         view.HideLoading();
                         onAllUpdated?.Invoke();
