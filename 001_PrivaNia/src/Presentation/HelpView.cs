@@ -17,18 +17,18 @@ namespace PrivaNia.Presentation
     {
         [Header("Help")]
         [SerializeField]
-        private Toggle[] tabs = new Toggle[3];
+        private Toggle[] tabs = new Toggle[StoryData.StagesCount];
 
         [SerializeField]
-        private TabModifier[] tabsModifiers = new TabModifier[3];
+        private TabModifier[] tabsModifiers = new TabModifier[StoryData.StagesCount];
         [SerializeField]
-        private ScrollRect[] tabsPanels = new ScrollRect[3];
+        private ScrollRect[] tabsPanels = new ScrollRect[StoryData.StagesCount];
 
         [SerializeField]
-        private TMP_Text[] tabTitles = new TMP_Text[3];
+        private TMP_Text[] tabTitles = new TMP_Text[StoryData.StagesCount];
 
         [SerializeField]
-        private MouseCursorChanger[] mouseCursorChanger = new MouseCursorChanger[3];
+        private MouseCursorChanger[] mouseCursorChanger = new MouseCursorChanger[StoryData.StagesCount];
 
         [SerializeField]
         private Button returnButton = default;
@@ -150,7 +150,7 @@ namespace PrivaNia.Presentation
             }
             
             // Disable tabs that are locked
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < StoryData.StagesCount; i++)
             {
                 tabs[i].interactable = (i <= tabIndex);
                 mouseCursorChanger[i].enabled = (i <= tabIndex);
