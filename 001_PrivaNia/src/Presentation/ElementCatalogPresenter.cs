@@ -78,14 +78,12 @@ namespace PrivaNia.Presentation
         /* ---- DATA PROCESSING ---- */
         private List<ElementItemData> GetEligibleElements(ElementCategory elementCategory)
         {
-            List<ElementItemData> eligibleElements = availableElements.FindAll(
+            return availableElements.FindAll(
                 delegate (ElementItemData element)
                 {
                     return element.category == elementCategory;
                 }
             );
-
-            return eligibleElements;
         }
 
         private void GetAvailableElements()
