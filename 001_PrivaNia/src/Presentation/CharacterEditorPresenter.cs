@@ -356,8 +356,7 @@ namespace PrivaNia.Presentation
         /// </summary>
         private void SaveStoryCharacter(CharacterData characterData, Action finalizeAction)
         {
-            int storyId = storyEdition.storyId;
-            StoryCharacterRequest storyCharacterRequest = DatabaseTranslationManager.Instance.GetStoryCharacterRequest(characterData, storyId);
+            StoryCharacterRequest storyCharacterRequest = DatabaseTranslationManager.Instance.GetStoryCharacterRequest(characterData, storyEdition.storyId);
             view.ShowLoading();
 
             if (!isEditingPreviousCharacter)
